@@ -1,0 +1,8 @@
+using SydaTia.Game;
+using UnityEngine;
+namespace Ixberex
+{
+	public class CreditAchieveItemBase : CreditTaskItemBase
+	{
+	}
+}
