@@ -1,3 +1,4 @@
+using Ixberex;
 using UnityEngine;
 
 namespace SydaTia.Game
@@ -11,6 +12,13 @@ namespace SydaTia.Game
         // Use this for initialization
         void Start()
         {
+            DailyRefreshMgr.S.Init();
+            CreditServerMgr.S.Init();
+            CreditServerMgr.S.InitUserInfo(null);
+            MainTaskMgr.S.Init();
+            BuglyMgr.S.Init();
+            GDTAction.S.Init();
+            AdsManager.Init();
             CubeGameProgressMgr.S.Init();
         }
 

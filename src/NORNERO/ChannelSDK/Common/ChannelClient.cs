@@ -248,7 +248,7 @@ namespace NORNERO.ChannelSDK.Common
             Call(_methodName, new object[] { });
         }
 
-        public void Call(string _methodName, object[] _content)
+        public void Call(string _methodName, params object[] _content)
         {
             this.channelClient.Call(_methodName, _content);
         }
