@@ -2,6 +2,7 @@
 // GameInit object, steps the engine loop, delivers typed commands as input and prints the screen as text.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -17,7 +18,7 @@ using Object = UnityEngine.Object;
 
 namespace Example
 {
-    /// <summary>Takes the game's log lines: keeps the channel's tips, echoes all to stderr with --log.</summary>
+    /// <summary>Takes the game's log lines: keeps the channel's tips, shows logged errors, echoes all to stderr with --log.</summary>
     class LogWriter : TextWriter
     {
         readonly StringBuilder m_Line = new StringBuilder();
@@ -39,6 +40,10 @@ namespace Example
             {
                 tip = line.Substring(7);
             }
+            if (line.StartsWith("Error: "))
+            {
+                Program.Out.WriteLine("! log " + line);
+            }
             if (echo)
             {
                 Program.Err.WriteLine(line);
@@ -49,9 +54,10 @@ namespace Example
     public static class Program
     {
         const float FRAME = 1f / 30f;
+        const string USAGE = " (click NAME, tap COL ROW, drag PIECE ROW COL, hammer ROW COL, key KEYCODE, wait SECONDS, quit)";
 
         public static readonly TextWriter Err = Console.Error;
-        static readonly TextWriter s_Out = Console.Out;
+        public static readonly TextWriter Out = Console.Out;
         static readonly LogWriter s_Log = new LogWriter();
         static int s_ErrorsShown;
         static string s_LastFloat;
@@ -59,45 +65,37 @@ namespace Example
         public static int Main(string[] args)
         {
             s_Log.echo = args.Contains("--log");
+            int seed = Array.IndexOf(args, "--seed");
+            if (seed >= 0 && seed + 1 < args.Length)
+            {
+                UnityEngine.Random.InitState(int.Parse(args[seed + 1]));
+            }
             Console.SetOut(s_Log);
             Console.SetError(s_Log);
             CreditServer server = StartServer();
             new GameObject("GameInit").AddComponent<GameInit>();
-            // Loads (Addressables) complete on later frames; the credit requests are real HTTP.
+            // Loads (Addressables) complete on later frames and the credit requests are real HTTP: real time passes too.
             Run(2f, 25);
             PrintScreen();
             bool piped = Console.IsInputRedirected;
-            while (true)
+            string line;
+            while ((line = Prompt(piped)) != null && line != "quit")
             {
-                if (!piped)
-                {
-                    s_Out.Write("> ");
-                }
-                string line = Console.ReadLine();
-                if (line == null)
-                {
-                    break;
-                }
-                line = line.Trim();
                 if (line.Length == 0 || line.StartsWith("#"))
                 {
                     continue;
                 }
-                if (piped)
-                {
-                    s_Out.WriteLine("> " + line);
-                }
-                if (line == "quit")
-                {
-                    break;
-                }
                 try
                 {
-                    Execute(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+                    if (!Execute(line.Split(' ', StringSplitOptions.RemoveEmptyEntries)))
+                    {
+                        Out.WriteLine("? unknown command or arguments: " + line + USAGE);
+                        continue;
+                    }
                 }
                 catch (Exception e)
                 {
-                    s_Out.WriteLine("! exception: " + Describe(e));
+                    Out.WriteLine("! exception: " + Describe(e));
                 }
                 PrintScreen();
             }
@@ -105,234 +103,198 @@ namespace Example
             return 0;
         }
 
+        /// <summary>The next typed line (null at the end of input); a piped line is echoed so the output reads as a play.</summary>
+        static string Prompt(bool piped)
+        {
+            Out.Write(piped ? "" : "> ");
+            string line = Console.ReadLine()?.Trim();
+            if (piped && !string.IsNullOrEmpty(line))
+            {
+                Out.WriteLine("> " + line);
+            }
+            return line;
+        }
+
+        // The credit server stand-in keeps its accounts beside the saved data, so the account outlives a restart.
+        static string ServerState => Path.Combine(Application.persistentDataPath, "creditserver.json");
+
         static CreditServer StartServer()
         {
             var server = new CreditServer();
             try
             {
-                server.Start(CreditHttpConfig.serverUrl);
+                server.Start(CreditHttpConfig.serverUrl, ServerState);
             }
             catch (Exception e)
             {
                 string url = "http://127.0.0.1:" + CreditServer.FreePort() + "/";
-                s_Out.WriteLine("credit server: " + CreditHttpConfig.serverUrl + " is busy (" + e.Message + "), using " + url);
+                Out.WriteLine("credit server: " + CreditHttpConfig.serverUrl + " is busy (" + e.Message + "), using " + url);
                 CreditHttpConfig.serverUrl = url;
                 server = new CreditServer();
-                server.Start(url);
+                server.Start(url, ServerState);
             }
             return server;
         }
 
         /// <summary>Steps the loop for that much game time in 1/30 s frames, sleeping a little so HTTP answers come in.</summary>
-        static void Run(float seconds, int sleepMs = 5)
+        public static void Run(float seconds, int sleepMs = 5)
         {
-            int frames = Math.Max(1, (int)Math.Round(seconds / FRAME));
-            for (int i = 0; i < frames; i++)
+            for (int i = Math.Max(1, (int)Math.Round(seconds / FRAME)); i > 0; i--)
             {
                 EngineLoop.Step(FRAME);
-                ShowErrors();
+                while (s_ErrorsShown < EngineLoop.Errors.Count)
+                {
+                    Out.WriteLine("! error: " + Describe(EngineLoop.Errors[s_ErrorsShown++]));
+                }
                 Thread.Sleep(sleepMs);
             }
         }
 
-        static void ShowErrors()
-        {
-            while (s_ErrorsShown < EngineLoop.Errors.Count)
-            {
-                s_Out.WriteLine("! error: " + Describe(EngineLoop.Errors[s_ErrorsShown++]));
-            }
-        }
+        static string Describe(Exception e) => e.GetType().Name + ": " + e.Message + " " + (e.StackTrace?.Split('\n')[0].Trim() ?? "");
 
-        static string Describe(Exception e)
+        static bool Execute(string[] w)
         {
-            string at = e.StackTrace?.Split('\n')[0].Trim() ?? "";
-            return e.GetType().Name + ": " + e.Message + " " + at;
-        }
-
-        static void Execute(string[] w)
-        {
-            int a = 0, b = 0, c = 0;
-            bool ints = w.Length > 1 && int.TryParse(w[1], out a) && (w.Length < 3 || int.TryParse(w[2], out b)) && (w.Length < 4 || int.TryParse(w[3], out c));
+            int[] n = w.Skip(1).Select(x => int.TryParse(x, out int v) ? v : int.MinValue).ToArray();
+            bool ints = n.Length > 0 && n.All(v => v != int.MinValue);
             switch (w[0])
             {
                 case "click" when w.Length > 1:
                     Click(string.Join(" ", w.Skip(1)));
                     break;
-                case "tap" when ints && w.Length == 3:
-                    Tap(a, b);
+                case "tap" when ints && n.Length == 2:
+                    Tap(n[0], n[1]);
                     break;
-                case "drag" when ints && w.Length == 4:
-                    Drag(a, b, c);
+                case "drag" when ints && n.Length == 3:
+                    Drag(n[0], n[1], n[2]);
                     break;
-                case "hammer" when ints && w.Length == 3:
-                    Hammer(a, b);
+                case "hammer" when ints && n.Length == 2:
+                    Hammer(n[0], n[1]);
                     break;
                 case "key" when w.Length == 2 && Enum.TryParse(w[1], true, out KeyCode key):
                     Input.QueueKeyDown(key);
                     break;
-                case "wait" when w.Length == 2 && float.TryParse(w[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float s) && s >= 0:
+                case "wait" when w.Length == 2 && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float s) && s >= 0:
                     Run(s);
-                    return;
+                    return true;
                 default:
-                    s_Out.WriteLine("? unknown command or arguments: " + string.Join(" ", w) + " (click NAME, tap COL ROW, drag PIECE ROW COL, hammer ROW COL, key KEYCODE, wait SECONDS, quit)");
-                    return;
+                    return false;
             }
             Run(0.5f);
+            return true;
         }
 
-        /// <summary>The open panels, back to front.</summary>
-        static List<Transform> Panels()
+        /// <summary>The open panels (children of UIRoot.panelRoot holding a panel), back to front.</summary>
+        public static List<Transform> Panels()
         {
-            var list = new List<Transform>();
             UIRoot root = Object.FindObjectOfType<UIRoot>();
-            if (root != null && root.panelRoot != null)
+            var list = new List<Transform>();
+            for (int i = 0; root != null && root.panelRoot != null && i < root.panelRoot.childCount; i++)
             {
-                foreach (Transform t in root.panelRoot)
+                Transform t = root.panelRoot.GetChild(i);
+                if (t.gameObject.activeInHierarchy && t.GetComponent<AbstractPanel>() != null)
                 {
-                    if (t.gameObject.activeInHierarchy)
-                    {
-                        list.Add(t);
-                    }
+                    list.Add(t);
                 }
             }
             return list;
         }
 
-        static void Click(string name)
+        public static void Click(string name)
         {
             Button off = null;
             foreach (Transform panel in Enumerable.Reverse(Panels()))
             {
                 foreach (Button button in panel.GetComponentsInChildren<Button>())
                 {
-                    if (button.name != name || !button.enabled)
-                    {
-                        continue;
-                    }
-                    if (button.interactable)
+                    if (button.name == name && button.enabled && button.interactable)
                     {
                         button.onClick.Invoke();
                         return;
                     }
-                    off = button;
+                    off = button.name == name ? button : off;
                 }
             }
-            s_Out.WriteLine(off != null ? "? button " + name + " is not interactable" : "? no button " + name + " on the open panels");
+            Out.WriteLine(off != null ? "? button " + name + " is not interactable" : "? no button " + name + " on the open panels");
         }
 
-        static void Tap(int col, int row)
+        public static void Tap(int col, int row)
         {
             ClassicGridItem tile = Object.FindObjectsOfType<ClassicGridItem>().FirstOrDefault(t => t.posX == col && t.posY == row);
             if (tile == null)
             {
-                s_Out.WriteLine("? no tile at column " + col + ", row " + row);
+                Out.WriteLine("? no tile at column " + col + ", row " + row);
                 return;
             }
             EasyTouch.RaiseTouch(Camera.main.WorldToScreenPoint(tile.transform.position));
         }
 
-        static CubeGridItem BoardCell(int row, int col)
+        public static CubeGridItem BoardCell(int row, int col)
         {
             CubeGridItem cell = Object.FindObjectsOfType<CubeGridItem>().FirstOrDefault(g => g.posX == row && g.posY == col);
             if (cell == null)
             {
-                s_Out.WriteLine("? no block-puzzle board cell at row " + row + ", column " + col);
+                Out.WriteLine("? no block-puzzle board cell at row " + row + ", column " + col);
             }
             return cell;
         }
 
         /// <summary>The first shown cell of a piece, in the order its shape is read (rows, then columns).</summary>
-        static CubeGridItemView FirstCell(CubeItemView view)
-        {
-            if (view.GridItems == null)
-            {
-                return null;
-            }
-            foreach (CubeGridItemView cell in view.GridItems)
-            {
-                if (cell != null && cell.Sprite.enabled)
-                {
-                    return cell;
-                }
-            }
-            return null;
-        }
+        static CubeGridItemView FirstCell(CubeItemView view) => view.GridItems?.Cast<CubeGridItemView>().FirstOrDefault(c => c != null && c.Sprite.enabled);
 
-        static void Drag(int piece, int row, int col)
+        public static void Drag(int piece, int row, int col)
         {
             CubeItemRoot root = Object.FindObjectOfType<CubeItemRoot>();
-            if (root == null || root.CubeItemViews == null || piece < 0 || piece >= root.CubeItemViews.Length)
-            {
-                s_Out.WriteLine("? no piece " + piece);
-                return;
-            }
-            CubeItemView view = root.CubeItemViews[piece];
-            CubeGridItemView first = FirstCell(view);
+            CubeItemView view = root != null && root.CubeItemViews != null && piece >= 0 && piece < root.CubeItemViews.Length ? root.CubeItemViews[piece] : null;
+            CubeGridItemView first = view != null ? FirstCell(view) : null;
             CubeGridItem cell = BoardCell(row, col);
             if (first == null)
             {
-                s_Out.WriteLine("? piece " + piece + " is used");
+                Out.WriteLine(view == null ? "? no piece " + piece : "? piece " + piece + " is used");
             }
-            if (first == null || cell == null)
+            else if (cell != null)
             {
-                return;
+                // The piece's first cell is dragged over the target cell.
+                Camera cam = Camera.main;
+                Press(view, cam.WorldToScreenPoint(view.transform.position), cam.WorldToScreenPoint(cell.transform.position), () => cam.WorldToScreenPoint(first.transform.position));
             }
-            Camera cam = Camera.main;
-            Vector2 finger = cam.WorldToScreenPoint(view.transform.position);
-            var ev = new PointerEventData { position = finger, pressPosition = finger };
-            ((IPointerDownHandler)view).OnPointerDown(ev);
-            EngineLoop.Step(FRAME);
-            // The finger moves until the piece's first cell lies over the target cell.
-            for (int i = 0; i < 2; i++)
-            {
-                ev.position = finger;
-                ((IDragHandler)view).OnDrag(ev);
-                finger += (Vector2)(cam.WorldToScreenPoint(cell.transform.position) - cam.WorldToScreenPoint(first.transform.position));
-            }
-            EngineLoop.Step(FRAME);
-            ((IPointerUpHandler)view).OnPointerUp(ev);
         }
 
-        static void Hammer(int row, int col)
+        public static void Hammer(int row, int col)
         {
             HammerTool tool = Object.FindObjectOfType<HammerTool>();
+            Animation hammer = tool != null ? tool.GetComponentInChildren<Animation>(true) : null;
             UIRoot root = Object.FindObjectOfType<UIRoot>();
             CubeGridItem cell = BoardCell(row, col);
-            Animation hammer = tool != null ? tool.GetComponentInChildren<Animation>(true) : null;
-            if (tool == null || hammer == null)
+            if (hammer == null || root == null)
             {
-                s_Out.WriteLine("? no hammer on the open panels");
+                Out.WriteLine("? no hammer on the open panels");
             }
-            if (tool == null || hammer == null || root == null || cell == null)
+            else if (cell != null)
             {
-                return;
+                // The hammer (on the UI canvas) is dragged over the target cell (in the world).
+                Camera ui = root.uiCamera;
+                Press(tool, ui.WorldToScreenPoint(tool.transform.position), Camera.main.WorldToScreenPoint(cell.transform.position), () => ui.WorldToScreenPoint(hammer.transform.position));
             }
-            Camera ui = root.uiCamera;
-            Vector2 target = Camera.main.WorldToScreenPoint(cell.transform.position);
-            Vector2 finger = ui.WorldToScreenPoint(tool.transform.position);
-            var ev = new PointerEventData { position = finger, pressPosition = finger };
-            ((IPointerDownHandler)tool).OnPointerDown(ev);
+        }
+
+        /// <summary>Pointer down at start, drags until the dragged thing (a screen point) lies on the target, pointer up.</summary>
+        static void Press(MonoBehaviour handler, Vector2 start, Vector2 target, Func<Vector3> dragged)
+        {
+            var ev = new PointerEventData { position = start, pressPosition = start };
+            ((IPointerDownHandler)handler).OnPointerDown(ev);
             EngineLoop.Step(FRAME);
             for (int i = 0; i < 2; i++)
             {
-                ev.position = finger;
-                ((IDragHandler)tool).OnDrag(ev);
-                finger += target - (Vector2)ui.WorldToScreenPoint(hammer.transform.position);
+                ((IDragHandler)handler).OnDrag(ev);
+                ev.position += target - (Vector2)dragged();
             }
+            ((IDragHandler)handler).OnDrag(ev);
             EngineLoop.Step(FRAME);
-            ((IPointerUpHandler)tool).OnPointerUp(ev);
+            ((IPointerUpHandler)handler).OnPointerUp(ev);
         }
 
-        static char Letter(GridItemType type)
-        {
-            switch (type)
-            {
-                case GridItemType.None: return '.';
-                case GridItemType.Black: return 'K';
-                case GridItemType.Boom: return '*';
-                default: return type.ToString()[0];
-            }
-        }
+        /// <summary>One letter a colour: the first of its GridItemType name, K for Black, * for Boom (a piece that cannot be put).</summary>
+        static char Letter(GridItemType type) => type == GridItemType.None ? '.' : type == GridItemType.Black ? 'K' : type == GridItemType.Boom ? '*' : type.ToString()[0];
 
         /// <summary>A piece cell's colour, read from its sprite (named after the colour, e.g. cube_red).</summary>
         static char Letter(Sprite sprite)
@@ -343,15 +305,12 @@ namespace Example
 
         static bool Visible(Component c, Transform panel)
         {
-            for (Transform t = c.transform; t != null && t != panel.parent; t = t.parent)
+            Transform t = c.transform;
+            while (t != panel && (t.GetComponent<CanvasGroup>() == null || t.GetComponent<CanvasGroup>().alpha > 0f))
             {
-                CanvasGroup group = t.GetComponent<CanvasGroup>();
-                if (group != null && group.alpha <= 0f)
-                {
-                    return false;
-                }
+                t = t.parent;
             }
-            return true;
+            return t == panel;
         }
 
         static void PrintScreen()
@@ -360,20 +319,14 @@ namespace Example
             foreach (Transform panel in Panels())
             {
                 o.Append("[" + panel.name + "]");
-                foreach (Text text in panel.GetComponentsInChildren<Text>())
+                foreach (Text text in panel.GetComponentsInChildren<Text>().Where(t => t.enabled && !string.IsNullOrEmpty(t.text) && Visible(t, panel)))
                 {
-                    if (text.enabled && !string.IsNullOrEmpty(text.text) && Visible(text, panel))
-                    {
-                        o.Append("  " + text.name + " \"" + text.text.Replace("\n", " / ") + "\"");
-                    }
+                    o.Append("  " + text.name + " \"" + text.text.Replace("\n", " / ") + "\"");
                 }
                 o.Append("\n    buttons:");
-                foreach (Button button in panel.GetComponentsInChildren<Button>())
+                foreach (Button button in panel.GetComponentsInChildren<Button>().Where(b => b.enabled))
                 {
-                    if (button.enabled)
-                    {
-                        o.Append(" " + button.name + (button.interactable ? "" : "(off)"));
-                    }
+                    o.Append(" " + button.name + (button.interactable ? "" : "(off)"));
                 }
                 o.AppendLine();
             }
@@ -390,10 +343,11 @@ namespace Example
                 o.AppendLine("tips: " + s_Log.tip);
                 s_Log.tip = null;
             }
-            s_Out.Write(o.Append('\n').ToString());
-            s_Out.Flush();
+            Out.Write(o.Append('\n').ToString());
+            Out.Flush();
         }
 
+        /// <summary>The 8x8 board (row 0 at the top) and beside it the three pieces, "-" for a used one.</summary>
         static void PrintCubeBoard(StringBuilder o)
         {
             CubeGridItem[] cells = Object.FindObjectsOfType<CubeGridItem>();
@@ -402,65 +356,39 @@ namespace Example
                 return;
             }
             var board = new char[8, 8];
-            foreach (CubeGridItem cell in cells)
+            foreach (CubeGridItem cell in cells.Where(g => g.posX >= 0 && g.posX < 8 && g.posY >= 0 && g.posY < 8 && g.ItemData != null))
             {
-                if (cell.posX >= 0 && cell.posX < 8 && cell.posY >= 0 && cell.posY < 8 && cell.ItemData != null)
-                {
-                    board[cell.posX, cell.posY] = cell.IsFilled() ? Letter(cell.ItemData.color) : '.';
-                }
+                board[cell.posX, cell.posY] = cell.IsFilled() ? Letter(cell.ItemData.color) : '.';
             }
-            // Each piece's shown cells, cut to their bounding box; "-" when used, "*" cells cannot be put.
             var pieces = new List<string>[3];
             CubeItemRoot root = Object.FindObjectOfType<CubeItemRoot>();
             for (int p = 0; p < 3; p++)
             {
-                pieces[p] = new List<string>();
+                pieces[p] = new List<string> { "-" };
                 CubeItemView view = root != null && root.CubeItemViews != null && p < root.CubeItemViews.Length ? root.CubeItemViews[p] : null;
                 if (view == null || FirstCell(view) == null)
                 {
-                    pieces[p].Add("-");
                     continue;
                 }
-                var shown = new List<(int r, int c)>();
-                for (int r = 0; r < 5; r++)
+                // The shown cells of its 5x5 grid, cut to their bounding box.
+                var shown = Enumerable.Range(0, 25).Select(i => (r: i / 5, c: i % 5)).Where(x => view.GridItems[x.r, x.c].Sprite.enabled).ToList();
+                int c0 = shown.Min(x => x.c), c1 = shown.Max(x => x.c);
+                pieces[p].Clear();
+                for (int r = shown.Min(x => x.r); r <= shown.Max(x => x.r); r++)
                 {
-                    for (int c = 0; c < 5; c++)
-                    {
-                        if (view.GridItems[r, c].Sprite.enabled)
-                        {
-                            shown.Add((r, c));
-                        }
-                    }
-                }
-                int r0 = shown.Min(s => s.r), r1 = shown.Max(s => s.r), c0 = shown.Min(s => s.c), c1 = shown.Max(s => s.c);
-                for (int r = r0; r <= r1; r++)
-                {
-                    var line = new StringBuilder();
-                    for (int c = c0; c <= c1; c++)
-                    {
-                        line.Append(shown.Contains((r, c)) ? Letter(view.GridItems[r, c].Sprite.sprite) : ' ');
-                    }
-                    pieces[p].Add(line.ToString());
+                    pieces[p].Add(new string(Enumerable.Range(c0, c1 - c0 + 1).Select(c => shown.Contains((r, c)) ? Letter(view.GridItems[r, c].Sprite.sprite) : ' ').ToArray()));
                 }
             }
             o.AppendLine("block puzzle     piece 0  piece 1  piece 2");
             o.AppendLine("   01234567");
             for (int r = 0; r < 8; r++)
             {
-                o.Append(" " + r + " ");
-                for (int c = 0; c < 8; c++)
-                {
-                    o.Append(board[r, c] == '\0' ? ' ' : board[r, c]);
-                }
-                o.Append("      ");
-                for (int p = 0; p < 3; p++)
-                {
-                    o.Append((r < pieces[p].Count ? pieces[p][r] : "").PadRight(9));
-                }
-                o.Append('\n');
+                string line = new string(Enumerable.Range(0, 8).Select(c => board[r, c] == '\0' ? ' ' : board[r, c]).ToArray());
+                o.AppendLine((" " + r + " " + line + "      " + string.Concat(pieces.Select(p => (r < p.Count ? p[r] : "").PadRight(9)))).TrimEnd());
             }
         }
 
+        /// <summary>The 10x10 tap-to-clear board, row 0 at the bottom as on the screen.</summary>
         static void PrintClassicBoard(StringBuilder o)
         {
             ClassicGridItem[] tiles = Object.FindObjectsOfType<ClassicGridItem>();
@@ -469,22 +397,14 @@ namespace Example
                 return;
             }
             var board = new char[10, 10];
-            foreach (ClassicGridItem tile in tiles)
+            foreach (ClassicGridItem tile in tiles.Where(t => t.posX >= 0 && t.posX < 10 && t.posY >= 0 && t.posY < 10))
             {
-                if (tile.posX >= 0 && tile.posX < 10 && tile.posY >= 0 && tile.posY < 10)
-                {
-                    board[tile.posX, tile.posY] = Letter(tile.itemType);
-                }
+                board[tile.posX, tile.posY] = Letter(tile.itemType);
             }
             o.AppendLine("tap to clear (column across, row up)");
             for (int row = 9; row >= 0; row--)
             {
-                o.Append(" " + row + " ");
-                for (int col = 0; col < 10; col++)
-                {
-                    o.Append(board[col, row] == '\0' ? '.' : board[col, row]);
-                }
-                o.Append('\n');
+                o.AppendLine(" " + row + " " + new string(Enumerable.Range(0, 10).Select(c => board[c, row] == '\0' ? '.' : board[c, row]).ToArray()));
             }
             o.AppendLine("   0123456789");
         }

@@ -1,5 +1,6 @@
 // Stands in for the game's credit server: accounts, coins, missions, withdraws, invites and a user store,
-// answering the JSON requests of Ixberex.CreditHttpHandler with {code, msg, data}. In memory, loopback only.
+// answering the JSON requests of Ixberex.CreditHttpHandler with {code, msg, data}. In memory, loopback only;
+// given a state file, its accounts outlive a restart, as the real server's do.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading;
 
@@ -42,7 +44,16 @@ namespace CreditServerStub
         static readonly (string id, float cash, int need)[] Withdraws = { ("w0", 30f, 3000), ("w1", 100f, 10000), ("w2", 500f, 50000), ("w3", 1000f, 100000), ("w4", 2000f, 200000), ("w5", 5000f, 500000) };
         static readonly (string id, string name, int bonus, int limit)[] Missions = { ("first_bonus", "首个红包", 880, 1), ("daily_popcoin", "点击金币", 10, 10), ("single", "领取红包", 0, 0) };
 
+        class State
+        {
+            public List<Account> accounts;
+            public int nextId;
+        }
+
+        static readonly JsonSerializerOptions StateJson = new JsonSerializerOptions { IncludeFields = true };
+
         readonly List<Account> m_Accounts = new List<Account>();
+        string m_StateFile;
         readonly object m_Lock = new object();
         HttpListener m_Listener;
         string m_BasePath = "/";
@@ -59,8 +70,15 @@ namespace CreditServerStub
             return port;
         }
 
-        public void Start(string prefix)
+        public void Start(string prefix, string stateFile = null)
         {
+            m_StateFile = stateFile;
+            if (stateFile != null && File.Exists(stateFile))
+            {
+                var state = JsonSerializer.Deserialize<State>(File.ReadAllText(stateFile), StateJson);
+                m_Accounts.AddRange(state.accounts);
+                m_NextId = state.nextId;
+            }
             var uri = new Uri(prefix);
             Port = uri.Port;
             m_BasePath = uri.AbsolutePath.TrimEnd('/') + "/";
@@ -96,7 +114,14 @@ namespace CreditServerStub
                 JsonObject req;
                 try { req = string.IsNullOrWhiteSpace(body) ? new JsonObject() : JsonNode.Parse(body) as JsonObject; } catch (Exception) { req = null; }
                 if (req == null) throw new Fail(-21, "bad request");
-                lock (m_Lock) answer["data"] = Handle(path.Trim('/'), req);
+                lock (m_Lock)
+                {
+                    answer["data"] = Handle(path.Trim('/'), req);
+                    if (m_StateFile != null)
+                    {
+                        File.WriteAllText(m_StateFile, JsonSerializer.Serialize(new State { accounts = m_Accounts, nextId = m_NextId }, StateJson));
+                    }
+                }
                 answer["code"] = 0;
                 answer["msg"] = "ok";
             }

@@ -12,13 +12,15 @@ namespace UnityEngine
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
 
-        // The first live camera on an object named "Main Camera", else a new one.
+        // The latest live camera on an object named "Main Camera" (a mode's own camera comes and goes with it), else a new one.
         public static Camera main
         {
             get
             {
-                foreach (var go in EngineLoop.s_Objects.ToArray())
+                var objects = EngineLoop.s_Objects.ToArray();
+                for (int i = objects.Length - 1; i >= 0; i--)
                 {
+                    var go = objects[i];
                     if (!go.m_Destroyed && go.name == "Main Camera" && go.activeInHierarchy)
                     {
                         var c = go.GetComponent<Camera>();
