@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine;
 
 namespace Ixberex
@@ -26,15 +25,15 @@ namespace Ixberex
 			{
 				if (m_Rows == null)
 				{
-					m_Rows = TDCreditPrizeTable.ReadCsv("Table/TDCreditJackpotItem").ConvertAll(c => new TDCreditJackpotItem
+					m_Rows = TableReader.Read("TDCreditJackpotItem", out _).ConvertAll(c => new TDCreditJackpotItem
 					{
-						id = int.Parse(c[0]),
-						type = c[1],
-						portId = c[2],
-						amount = float.Parse(c[3], CultureInfo.InvariantCulture),
-						weight = int.Parse(c[4]),
-						rwdIcon = c[5],
-						des = c[6],
+						id = TableReader.ToInt(c["id"]),
+						type = c["type"],
+						portId = c["portId"],
+						amount = TableReader.ToFloat(c["amount"]),
+						weight = TableReader.ToInt(c["weight"]),
+						rwdIcon = c["rwdIcon"],
+						des = c["des"],
 					});
 				}
 				return m_Rows;
@@ -75,7 +74,7 @@ namespace Ixberex
 			{
 				if (m_DataList == null)
 				{
-					m_DataList = ReadCsv("Table/TDCreditPrize").ConvertAll(c => new TDCreditPrize { id = int.Parse(c[0]), name = c[1], icon = c[2] });
+					m_DataList = TableReader.Read("TDCreditPrize", out _).ConvertAll(c => new TDCreditPrize { id = TableReader.ToInt(c["id"]), name = c["name"], icon = c["icon"] });
 				}
 				return m_DataList;
 			}
@@ -84,27 +83,6 @@ namespace Ixberex
 		public static TDCreditPrize GetData(int id)
 		{
 			return dataList.Find(r => r.id == id);
-		}
-
-		// The rows of a CSV text asset after its header line.
-		public static List<string[]> ReadCsv(string path)
-		{
-			var rows = new List<string[]>();
-			TextAsset asset = Resources.Load<TextAsset>(path);
-			if (asset == null)
-			{
-				Log.e("Table missing: " + path);
-				return rows;
-			}
-			string[] lines = asset.text.Replace("\r", "").Split('\n');
-			for (int i = 1; i < lines.Length; i++)
-			{
-				if (lines[i].Trim().Length > 0)
-				{
-					rows.Add(lines[i].Split(','));
-				}
-			}
-			return rows;
 		}
 	}
 }
