@@ -75,6 +75,7 @@ namespace Tests
             Assert.False(Game.IsOpen(pause));
             Assert.Equal("0", Game.Text("ScoreText"));
             Assert.Equal(classic ? 100 : 0, classic ? Tiles().Length : Game.FilledCells());
+            Assert.Equal(0, classic ? GameDataMgr.S.GetClassicModeData().score : GameDataMgr.S.GetCubeModeData().lastScore);
 
             Game.Click("PauseBtn");
             Game.Click("SoundOnBtn");

@@ -36,6 +36,7 @@ namespace SydaTia.Game
                 }
                 else if (m_GamePlayMode == GamePlayMode.CubeMode)
                 {
+                    TSingleton<GameDataMgr>.S.GetCubeModeData().ClearLastPlayData();
                     TMonoSingleton<CubeGameProgressMgr>.S.ReStartPlay();
                 }
                 // For any mode other than these two, restart only hides the panel.
