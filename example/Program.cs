@@ -303,14 +303,18 @@ namespace Example
             return Enum.TryParse(name, true, out GridItemType type) ? Letter(type) : '?';
         }
 
+        /// <summary>Not hidden by a transparent CanvasGroup between it and the panel.</summary>
         static bool Visible(Component c, Transform panel)
         {
-            Transform t = c.transform;
-            while (t != panel && (t.GetComponent<CanvasGroup>() == null || t.GetComponent<CanvasGroup>().alpha > 0f))
+            for (Transform t = c.transform; t != panel; t = t.parent)
             {
-                t = t.parent;
+                CanvasGroup group = t.GetComponent<CanvasGroup>();
+                if (group != null && group.alpha <= 0f)
+                {
+                    return false;
+                }
             }
-            return t == panel;
+            return true;
         }
 
         static void PrintScreen()

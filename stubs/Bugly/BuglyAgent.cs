@@ -3,7 +3,6 @@ public static class BuglyAgent
 {
     public static bool IsDebugMode { get; private set; }
     public static string AppId { get; private set; }
-    public static bool IsInitialized { get; private set; }
 
     public static void ConfigDebugMode(bool enable)
     {
@@ -13,6 +12,5 @@ public static class BuglyAgent
     public static void InitWithAppId(string appId)
     {
         AppId = appId;
-        IsInitialized = true;
     }
 }

@@ -59,8 +59,6 @@ namespace CreditServerStub
         string m_BasePath = "/";
         int m_NextId = 10001;
 
-        public int Port { get; private set; }
-
         public static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
@@ -80,7 +78,6 @@ namespace CreditServerStub
                 m_NextId = state.nextId;
             }
             var uri = new Uri(prefix);
-            Port = uri.Port;
             m_BasePath = uri.AbsolutePath.TrimEnd('/') + "/";
             m_Listener = new HttpListener();
             m_Listener.Prefixes.Add(prefix.EndsWith("/") ? prefix : prefix + "/");

@@ -7,9 +7,9 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InBack, OutBack, InOutBack }
+    public enum Ease { Unset, Linear, OutBack }
 
-    public enum LoopType { Restart, Yoyo, Incremental }
+    public enum LoopType { Restart, Yoyo }
 
     public static class DOTween
     {
@@ -28,7 +28,6 @@ namespace DG.Tweening
         internal float m_Duration;
         internal int m_Loops = 1;
         internal LoopType m_LoopType;
-        internal Ease m_Ease = Ease.OutQuad;
         internal TweenCallback m_OnComplete;
         internal bool m_Started, m_Done, m_Killed;
         float m_Elapsed;
@@ -103,8 +102,7 @@ namespace DG.Tweening
             }
             catch (Exception e)
             {
-                EngineLoop.Errors.Add(e);
-                Debug.LogException(e);
+                EngineLoop.Report(e);
             }
         }
 
@@ -226,9 +224,9 @@ namespace DG.Tweening
 
     public static class TweenSettingsExtensions
     {
+        // Motion stays linear.
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
-            t.m_Ease = ease;
             return t;
         }
 

@@ -1,13 +1,11 @@
-// Stand-in for the EasyTouch plug-in (HedgehogTeam.EasyTouch): gestures raised by the host through RaiseTouch/RaiseDrag.
+// Stand-in for the EasyTouch plug-in (HedgehogTeam.EasyTouch): taps raised by the host through RaiseTouch.
 using UnityEngine;
 
 namespace HedgehogTeam.EasyTouch
 {
     public class Gesture
     {
-        public Vector2 position;
         public Vector2 startPosition;
-        public Vector2 deltaPosition;
         public bool isOverGui;
 
         public bool IsOverUIElement()
@@ -32,25 +30,12 @@ namespace HedgehogTeam.EasyTouch
         public static event DragHandler On_Drag;
         public static event LongTapHandler On_LongTap;
 
-        static Gesture Make(Vector2 start, Vector2 pos)
-        {
-            return new Gesture { startPosition = start, position = pos, deltaPosition = pos - start };
-        }
-
+        // A tap: TouchStart, TouchDown and TouchUp at one screen point.
         public static void RaiseTouch(Vector2 screenPos)
         {
-            On_TouchStart?.Invoke(Make(screenPos, screenPos));
-            On_TouchDown?.Invoke(Make(screenPos, screenPos));
-            On_TouchUp?.Invoke(Make(screenPos, screenPos));
-        }
-
-        public static void RaiseDrag(Vector2 from, Vector2 to)
-        {
-            On_TouchStart?.Invoke(Make(from, from));
-            On_TouchDown?.Invoke(Make(from, from));
-            On_Drag?.Invoke(Make(from, to));
-            On_Swipe?.Invoke(Make(from, to));
-            On_TouchUp?.Invoke(Make(from, to));
+            On_TouchStart?.Invoke(new Gesture { startPosition = screenPos });
+            On_TouchDown?.Invoke(new Gesture { startPosition = screenPos });
+            On_TouchUp?.Invoke(new Gesture { startPosition = screenPos });
         }
     }
 }

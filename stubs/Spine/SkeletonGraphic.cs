@@ -4,19 +4,12 @@ using UnityEngine;
 
 namespace Spine
 {
-    public class Animation
-    {
-        public string Name { get; internal set; }
-    }
-
     public class TrackEntry
     {
+        internal int m_Track;
+        internal bool m_Loop, m_Finished;
         internal float m_Time;
-        internal bool m_Finished;
 
-        public int TrackIndex { get; internal set; }
-        public Animation Animation { get; internal set; }
-        public bool Loop { get; set; }
         public event AnimationState.TrackEntryDelegate Complete;
 
         internal void RaiseComplete()
@@ -33,11 +26,9 @@ namespace Spine
 
         readonly Dictionary<int, TrackEntry> m_Tracks = new Dictionary<int, TrackEntry>();
 
-        public event TrackEntryDelegate Complete;
-
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
-            TrackEntry e = new TrackEntry { TrackIndex = trackIndex, Animation = new Animation { Name = animationName }, Loop = loop };
+            TrackEntry e = new TrackEntry { m_Track = trackIndex, m_Loop = loop };
             m_Tracks[trackIndex] = e;
             return e;
         }
@@ -51,19 +42,17 @@ namespace Spine
                     continue;
                 }
                 e.m_Time += dt;
-                while (e.m_Time >= Length - 1e-5f && !e.m_Finished && m_Tracks.TryGetValue(e.TrackIndex, out TrackEntry cur) && cur == e)
+                while (e.m_Time >= Length - 1e-5f && !e.m_Finished && m_Tracks.TryGetValue(e.m_Track, out TrackEntry cur) && cur == e)
                 {
                     e.m_Time -= Length;
-                    e.m_Finished = !e.Loop;
+                    e.m_Finished = !e.m_Loop;
                     try
                     {
                         e.RaiseComplete();
-                        Complete?.Invoke(e);
                     }
                     catch (System.Exception ex)
                     {
-                        EngineLoop.Errors.Add(ex);
-                        Debug.LogException(ex);
+                        EngineLoop.Report(ex);
                     }
                 }
             }

@@ -15,8 +15,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             public TObject Result;
             public AsyncOperationStatus Status;
             public bool IsDone, Released;
-            public float RequestTime;
-            public int RequestTick;
+            public int RequestFrame;
             public Action<AsyncOperationHandle<TObject>> Completed;
         }
 
@@ -29,21 +28,11 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         public TObject Result { get { return m_Op == null ? default(TObject) : m_Op.Result; } }
         public AsyncOperationStatus Status { get { return m_Op == null ? AsyncOperationStatus.None : m_Op.Status; } }
-        public bool IsDone { get { return m_Op != null && m_Op.IsDone; } }
-
-        public bool IsValid()
-        {
-            return m_Op != null && !m_Op.Released;
-        }
 
         public event Action<AsyncOperationHandle<TObject>> Completed
         {
             add
             {
-                if (m_Op == null)
-                {
-                    throw new Exception("Attempting to use an invalid operation handle");
-                }
                 if (m_Op.IsDone)
                 {
                     value?.Invoke(this);
@@ -55,15 +44,21 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             }
             remove
             {
-                if (m_Op != null)
-                {
-                    m_Op.Completed -= value;
-                }
+                m_Op.Completed -= value;
             }
         }
 
-        internal void Complete()
+        // Done on a later step than the request's; false while it waits.
+        internal bool TryComplete()
         {
+            if (m_Op.Released)
+            {
+                return true;
+            }
+            if (Time.frameCount == m_Op.RequestFrame)
+            {
+                return false;
+            }
             Object asset = Resources.Load(m_Op.Key.ToString(), typeof(TObject));
             m_Op.Result = asset is TObject r ? r : default(TObject);
             m_Op.Status = asset is TObject ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
@@ -80,9 +75,9 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             }
             catch (Exception e)
             {
-                EngineLoop.Errors.Add(e);
-                Debug.LogException(e);
+                EngineLoop.Report(e);
             }
+            return true;
         }
     }
 }
@@ -93,31 +88,16 @@ namespace UnityEngine.AddressableAssets
     {
         static readonly List<Func<bool>> s_Pending = new List<Func<bool>>();
         static bool s_Hooked;
-        static int s_Ticks;
 
         public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key)
         {
-            var op = new AsyncOperationHandle<TObject>.Op { Key = key, RequestTime = Time.time, RequestTick = s_Ticks };
-            var handle = new AsyncOperationHandle<TObject>(op);
+            var handle = new AsyncOperationHandle<TObject>(new AsyncOperationHandle<TObject>.Op { Key = key, RequestFrame = Time.frameCount });
             if (!s_Hooked)
             {
                 s_Hooked = true;
                 EngineLoop.Ticked += Tick;
             }
-            // done on the first tick of a later step: Time moved on since the request, or a whole tick went by
-            s_Pending.Add(() =>
-            {
-                if (op.Released)
-                {
-                    return true;
-                }
-                if (op.RequestTime == Time.time && s_Ticks <= op.RequestTick)
-                {
-                    return false;
-                }
-                handle.Complete();
-                return true;
-            });
+            s_Pending.Add(handle.TryComplete);
             return handle;
         }
 
@@ -129,10 +109,6 @@ namespace UnityEngine.AddressableAssets
             }
         }
 
-        public static void Release(object obj)
-        {
-        }
-
         static void Tick(float dt)
         {
             foreach (Func<bool> f in s_Pending.ToArray())
@@ -142,7 +118,6 @@ namespace UnityEngine.AddressableAssets
                     s_Pending.Remove(f);
                 }
             }
-            s_Ticks++;
         }
     }
 }

@@ -9,12 +9,12 @@ namespace UnityEngine
 {
     public sealed class AndroidJavaException : Exception
     {
-        public AndroidJavaException(string message, string javaStackTrace = null) : base(message)
+        public AndroidJavaException(string message) : base(message)
         {
         }
     }
 
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         static readonly Dictionary<string, Type> s_Classes = new Dictionary<string, Type>();
         readonly Type m_Type;
@@ -67,22 +67,12 @@ namespace UnityEngine
 
         public T GetStatic<T>(string fieldName)
         {
-            const BindingFlags flags = BindingFlags.Public | BindingFlags.Static;
-            FieldInfo f = m_Type.GetField(fieldName, flags);
-            if (f != null)
-            {
-                return As<T>(Wrap(f.GetValue(null)));
-            }
-            PropertyInfo p = m_Type.GetProperty(fieldName, flags);
-            if (p == null)
+            FieldInfo f = m_Type.GetField(fieldName, BindingFlags.Public | BindingFlags.Static);
+            if (f == null)
             {
                 throw new AndroidJavaException("java.lang.NoSuchFieldError: " + m_Type.Name + "." + fieldName);
             }
-            return As<T>(Wrap(p.GetValue(null)));
-        }
-
-        public void Dispose()
-        {
+            return As<T>(Wrap(f.GetValue(null)));
         }
 
         object Invoke(string name, object[] args, bool isStatic)
@@ -226,7 +216,7 @@ namespace UnityEngine
 
         static object Wrap(object r)
         {
-            if (r == null || IsPlain(r.GetType()) || r is AndroidJavaObject || r is AndroidJavaProxy || r is AndroidJavaObject[])
+            if (r == null || IsPlain(r.GetType()))
             {
                 return r;
             }
@@ -240,7 +230,7 @@ namespace UnityEngine
                 for (int i = 0; i < arr.Length; i++)
                 {
                     object e = arr.GetValue(i);
-                    res[i] = e == null ? null : e as AndroidJavaObject ?? new AndroidJavaObject(e.GetType(), e);
+                    res[i] = e == null ? null : new AndroidJavaObject(e.GetType(), e);
                 }
                 return res;
             }
@@ -256,10 +246,6 @@ namespace UnityEngine
             if (r is T t)
             {
                 return t;
-            }
-            if (typeof(T) == typeof(AndroidJavaObject))
-            {
-                return (T)(object)new AndroidJavaObject(r.GetType(), r);
             }
             return (T)System.Convert.ChangeType(r, typeof(T));
         }

@@ -9,8 +9,6 @@ using System.Text.Json.Serialization.Metadata;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-
     public static class Application
     {
         // GAME_DATA_PATH if set, else <app folder>/data; read each time and created when missing.
@@ -27,8 +25,6 @@ namespace UnityEngine
                 return p;
             }
         }
-        public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isEditor => false;
     }
 
     public static class PlayerPrefs
@@ -102,24 +98,6 @@ namespace UnityEngine
                 return Data.ContainsKey(key);
             }
         }
-        public static void DeleteKey(string key)
-        {
-            lock (s_Lock)
-            {
-                if (Data.Remove(key))
-                {
-                    Save();
-                }
-            }
-        }
-        public static void DeleteAll()
-        {
-            lock (s_Lock)
-            {
-                Data.Clear();
-                Save();
-            }
-        }
         public static void Save()
         {
             lock (s_Lock)
@@ -132,12 +110,9 @@ namespace UnityEngine
 
     public static class JsonUtility
     {
-        static readonly JsonSerializerOptions s_Options = Make(false), s_Pretty = Make(true);
-
-        static JsonSerializerOptions Make(bool pretty) => new JsonSerializerOptions
+        static readonly JsonSerializerOptions s_Options = new JsonSerializerOptions
         {
             IncludeFields = true,
-            WriteIndented = pretty,
             NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals,
             ReadCommentHandling = JsonCommentHandling.Skip,
             AllowTrailingCommas = true,
@@ -167,30 +142,8 @@ namespace UnityEngine
             ti.CreateObject = () => Assets.Create(t);
         }
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint) =>
-            obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? s_Pretty : s_Options);
-        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-        public static object FromJson(string json, Type type) =>
-            string.IsNullOrEmpty(json) ? null : JsonSerializer.Deserialize(json, type, s_Options);
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json))
-            {
-                return;
-            }
-            using (var doc = JsonDocument.Parse(json))
-            {
-                foreach (var p in doc.RootElement.EnumerateObject())
-                {
-                    var f = Assets.Field(objectToOverwrite.GetType(), p.Name);
-                    if (f != null && !typeof(Object).IsAssignableFrom(f.FieldType))
-                    {
-                        f.SetValue(objectToOverwrite, p.Value.Deserialize(f.FieldType, s_Options));
-                    }
-                }
-            }
-        }
+        public static string ToJson(object obj) => obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), s_Options);
+        public static T FromJson<T>(string json) => string.IsNullOrEmpty(json) ? default : JsonSerializer.Deserialize<T>(json, s_Options);
     }
 
     public static class Debug

@@ -13,8 +13,6 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
-        public float volume { get; set; } = 1f;
-        public bool mute { get; set; }
         public bool isPlaying => m_Playing && clip != null && (loop || Time.s_Time < m_Start + clip.length);
 
         public void Play()

@@ -261,20 +261,11 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         Action<AsyncOperation> m_Completed;
 
         public bool isDone { get; private set; }
-        public float progress => isDone ? 1f : 0f;
         public event Action<AsyncOperation> completed
         {
             add
@@ -308,7 +299,6 @@ namespace UnityEngine
     {
         static readonly object s_Go = new object();
         internal readonly MonoBehaviour m_Owner;
-        internal readonly IEnumerator m_Root;
         readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         object m_Wait = s_Go;
         int m_Frame;
@@ -318,7 +308,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             m_Owner = owner;
-            m_Root = routine;
             m_Stack.Push(routine);
         }
 
@@ -328,25 +317,8 @@ namespace UnityEngine
             EngineLoop.s_Coroutines.Remove(this);
         }
 
-        bool Ready()
-        {
-            if (m_Wait == s_Go)
-            {
-                return true;
-            }
-            if (Time.frameCount <= m_Frame)
-            {
-                return false;
-            }
-            switch (m_Wait)
-            {
-                case WaitForSeconds _: return Time.s_Time + 1e-5 >= m_Until;
-                case Coroutine c: return c.m_Done;
-                case AsyncOperation a: return a.isDone;
-                case CustomYieldInstruction ci: return !ci.keepWaiting;
-                default: return true;
-            }
-        }
+        // Yields are null (the next frame), WaitForSeconds or a nested IEnumerator (run at once).
+        bool Ready() => m_Wait == s_Go || (Time.frameCount > m_Frame && (!(m_Wait is WaitForSeconds) || Time.s_Time + 1e-5 >= m_Until));
 
         internal void Run()
         {
@@ -379,7 +351,7 @@ namespace UnityEngine
                     continue;
                 }
                 var y = top.Current;
-                if (y is IEnumerator e2 && !(y is CustomYieldInstruction))
+                if (y is IEnumerator e2)
                 {
                     m_Stack.Push(e2);
                     m_Wait = s_Go;
@@ -402,8 +374,6 @@ namespace UnityEngine
 
         public static float time => (float)s_Time;
         public static float deltaTime => s_Delta;
-        public static float unscaledDeltaTime => s_Delta;
-        public static float realtimeSinceStartup => (float)s_Time;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float seconds)

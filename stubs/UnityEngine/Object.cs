@@ -1,6 +1,5 @@
 // Stands in for part of the Unity engine: Object, GameObject, Component, Behaviour, Transform, RectTransform, field attributes.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -14,12 +13,6 @@ namespace UnityEngine
 
         public virtual string name { get => m_Name; set => m_Name = value; }
         internal static int NextId() => ++s_NextId;
-        internal Object ShallowCopy()
-        {
-            var c = (Object)MemberwiseClone();
-            c.m_Id = ++s_NextId;
-            return c;
-        }
 
         static bool Alive(Object o) => !ReferenceEquals(o, null) && !o.m_Destroyed;
         public static bool operator ==(Object a, Object b)
@@ -33,21 +26,10 @@ namespace UnityEngine
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         public override string ToString() => m_Destroyed ? "null" : name + " (" + GetType().FullName + ")";
 
-        public static Object Instantiate(Object original) => Assets.Clone(original, null, 1, default, default);
-        public static Object Instantiate(Object original, Transform parent) => Assets.Clone(original, parent, 0, default, default);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) =>
-            Assets.Clone(original, parent, instantiateInWorldSpace ? 1 : 0, default, default);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Assets.Clone(original, null, 2, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) =>
-            Assets.Clone(original, parent, 2, position, rotation);
-        public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
+        public static T Instantiate<T>(T original) where T : Object => (T)Assets.Clone(original, null, true);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Assets.Clone(original, parent, false);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
-            (T)Instantiate((Object)original, parent, worldPositionStays);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Instantiate((Object)original, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Instantiate((Object)original, position, rotation, parent);
+            (T)Assets.Clone(original, parent, worldPositionStays);
 
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t)
@@ -64,8 +46,6 @@ namespace UnityEngine
             DestroyNow(obj, true);
         }
         public static void DestroyImmediate(Object obj) => DestroyNow(obj, false);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => DestroyNow(obj, false);
-        public static void DontDestroyOnLoad(Object target) { }
 
         internal static void DestroyNow(Object obj, bool deferDetach)
         {
@@ -361,27 +341,13 @@ namespace UnityEngine
             }
             return null;
         }
-        public T[] GetComponents<T>()
-        {
-            var l = new List<T>();
-            foreach (var c in m_Components)
-            {
-                if (!c.m_Destroyed && c is T t)
-                {
-                    l.Add(t);
-                }
-            }
-            return l.ToArray();
-        }
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive)
+        public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             var l = new List<T>();
             Collect(l, includeInactive, true);
             return l.Count > 0 ? l[0] : default;
         }
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var l = new List<T>();
             Collect(l, includeInactive, false);
@@ -435,11 +401,8 @@ namespace UnityEngine
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
         public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
-        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
 
         internal virtual void OnActivate() { }
         internal virtual void OnDeactivate() { }
@@ -466,7 +429,7 @@ namespace UnityEngine
         internal virtual void OnEnabledChanged() { }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform m_Parent;
         internal List<Transform> m_Children = new List<Transform>();
@@ -479,7 +442,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
         public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
-        public Quaternion rotation { get => m_LocalRotation; set => m_LocalRotation = value; }
         public Vector3 position
         {
             get => m_Parent is null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition);
@@ -536,18 +498,12 @@ namespace UnityEngine
             m_GameObject.ActivationChanged(before);
         }
 
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public int GetSiblingIndex() => m_Parent is null ? 0 : m_Parent.m_Children.IndexOf(this);
-        public void SetSiblingIndex(int index)
+        public void SetAsLastSibling()
         {
-            if (m_Parent is null)
+            if (m_Parent?.m_Children.Remove(this) == true)
             {
-                return;
+                m_Parent.m_Children.Add(this);
             }
-            var l = m_Parent.m_Children;
-            l.Remove(this);
-            l.Insert(Math.Max(0, Math.Min(index, l.Count)), this);
         }
 
         public Transform Find(string n)
@@ -567,7 +523,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
 
         internal virtual void CopyFrom(Transform t)
         {
@@ -597,9 +552,6 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute

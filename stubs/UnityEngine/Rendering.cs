@@ -8,10 +8,6 @@ namespace UnityEngine
     {
         const float PixelsPerUnit = 100f;
 
-        public float orthographicSize { get; set; } = Screen.height / PixelsPerUnit / 2f;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
-
         // The latest live camera on an object named "Main Camera" (a mode's own camera comes and goes with it), else a new one.
         public static Camera main
         {
@@ -67,13 +63,13 @@ namespace UnityEngine
             {
                 for (var t = transform; t is not null; t = t.m_Parent)
                 {
-                    var c = t == transform ? this : t.GetComponent<Canvas>();
+                    var c = t.GetComponent<Canvas>();
                     if (c != null && c.m_WorldCamera != null)
                     {
                         return c.m_WorldCamera;
                     }
                 }
-                return m_WorldCamera;
+                return null;
             }
             set => m_WorldCamera = value;
         }
@@ -86,26 +82,19 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public Vector2 offset { get; set; }
-        internal virtual bool Contains(Vector2 point) => false;
-    }
-
-    public class BoxCollider2D : Collider2D
-    {
-        public Vector2 size { get; set; } = new Vector2(1f, 1f);
-
-        internal override bool Contains(Vector2 point)
+        // A box of 1 x 1 units times lossyScale, centred on the transform.
+        internal bool Contains(Vector2 point)
         {
-            var s = transform.lossyScale;
-            var c = (Vector2)transform.position + offset;
-            return Math.Abs(point.x - c.x) <= Math.Abs(size.x * s.x) / 2f && Math.Abs(point.y - c.y) <= Math.Abs(size.y * s.y) / 2f;
+            Vector2 s = transform.lossyScale, c = transform.position;
+            return Math.Abs(point.x - c.x) <= Math.Abs(s.x) / 2f && Math.Abs(point.y - c.y) <= Math.Abs(s.y) / 2f;
         }
     }
+
+    public class BoxCollider2D : Collider2D { }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; set; }
-        public Vector2 point { get; set; }
         public Transform transform => collider != null ? collider.transform : null;
     }
 
@@ -129,7 +118,7 @@ namespace UnityEngine
                     }
                 }
             }
-            return best is null ? default : new RaycastHit2D { collider = best, point = origin };
+            return new RaycastHit2D { collider = best };
         }
     }
 
@@ -175,17 +164,10 @@ namespace UnityEngine
         }
     }
 
-    // Plays for one second of engine time.
+    // Nothing is drawn, so playing changes nothing.
     public sealed class Animation : Behaviour
     {
-        double m_Until = -1;
-
-        public bool isPlaying => Time.s_Time < m_Until;
-        public bool Play()
-        {
-            m_Until = Time.s_Time + 1.0;
-            return true;
-        }
-        public void Stop() => m_Until = -1;
+        public bool Play() => true;
+        public void Stop() { }
     }
 }

@@ -13,35 +13,22 @@ namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        readonly byte[] m_Bytes;
+        internal TextAsset(string text) { this.text = text; }
 
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? ""); }
-        internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
-
-        public byte[] bytes => m_Bytes;
-        public string text
-        {
-            get
-            {
-                var s = Encoding.UTF8.GetString(m_Bytes);
-                return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
-            }
-        }
-        public override string ToString() => text;
+        public string text { get; }
     }
 
     public static class Resources
     {
         static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
-        static readonly string[] s_TextExt = { ".txt", ".json", ".csv", ".bytes", ".xml", ".yaml" };
+        static readonly string[] s_TextExt = { ".txt", ".json", ".csv" };
 
         static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path, Type systemTypeInstance)
+        // A Sprite or AudioClip: a blank placeholder; a GameObject: a prefab (.json); a TextAsset: a text file.
+        public static Object Load(string path, Type type)
         {
-            var type = systemTypeInstance ?? typeof(Object);
             path = (path ?? "").Replace('\\', '/').Trim('/');
             string last = path.Substring(path.LastIndexOf('/') + 1);
             if (type == typeof(Sprite))
@@ -52,20 +39,17 @@ namespace UnityEngine
             {
                 return Cached("clip:" + path, () => new AudioClip { name = last });
             }
-            var json = FindFile(path, ".json");
-            bool prefab = json != null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) ||
-                (type == typeof(Object) && File.ReadAllText(json).Contains("\"components\"")));
-            if (prefab)
+            if (type == typeof(GameObject))
             {
-                var g = Assets.LoadPrefab(path, json);
-                return typeof(Component).IsAssignableFrom(type) ? g.GetComponent(type) : g;
+                var json = FindFile(path, ".json");
+                return json == null ? null : Assets.LoadPrefab(path, json);
             }
-            if (type != typeof(TextAsset) && type != typeof(Object))
+            if (type != typeof(TextAsset))
             {
                 return null;
             }
             var file = FindFile(path, s_TextExt);
-            return file == null ? null : Cached("text:" + path, () => new TextAsset(File.ReadAllBytes(file)) { name = last });
+            return file == null ? null : Cached("text:" + path, () => new TextAsset(File.ReadAllText(file)) { name = last });
         }
 
         static Object Cached(string key, Func<Object> make)
@@ -245,17 +229,13 @@ namespace UnityEngine
             }
         }
 
-        // mode 0: local placement under parent; 1: keep the original's world placement; 2: the given world position and rotation.
-        internal static Object Clone(Object original, Transform parent, int mode, Vector3 position, Quaternion rotation)
+        // worldPositionStays: keep the original's world placement, else its local placement under parent.
+        internal static Object Clone(Object original, Transform parent, bool worldPositionStays)
         {
-            if (original == null)
-            {
-                throw new ArgumentException("The Object you want to instantiate is null.");
-            }
             var src = original as GameObject ?? (original as Component)?.gameObject;
-            if (src is null)
+            if (src == null)
             {
-                return original.ShallowCopy();
+                throw new ArgumentException("The Object you want to instantiate is null or not a GameObject or Component.");
             }
             var map = new Dictionary<Object, Object>();
             var root = CopyTree(src, map);
@@ -273,19 +253,13 @@ namespace UnityEngine
                 rt.m_Parent = parent;
                 parent.m_Children.Add(rt);
             }
-            if (mode == 1)
+            if (worldPositionStays)
             {
                 rt.position = st.position;
-                rt.rotation = st.rotation;
                 if (parent != null)
                 {
                     rt.localScale = Transform.Div(st.lossyScale, parent.lossyScale);
                 }
-            }
-            else if (mode == 2)
-            {
-                rt.position = position;
-                rt.rotation = rotation;
             }
             if (root.activeInHierarchy)
             {

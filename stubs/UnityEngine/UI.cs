@@ -24,7 +24,6 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text { get; set; } = "";
-        public int fontSize { get; set; } = 14;
     }
 
     [RequireComponent(typeof(RectTransform))]
@@ -40,9 +39,7 @@ namespace UnityEngine.UI
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
 
-        ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-
-        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
     }
 
     public class Toggle : Selectable
@@ -52,9 +49,8 @@ namespace UnityEngine.UI
 
         bool m_IsOn;
         ToggleGroup m_Group;
-        ToggleEvent m_OnValueChanged = new ToggleEvent();
 
-        public ToggleEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
         public bool isOn { get => m_IsOn; set => Set(value, true); }
 
         public ToggleGroup group
@@ -90,7 +86,7 @@ namespace UnityEngine.UI
             }
             if (sendCallback)
             {
-                m_OnValueChanged.Invoke(m_IsOn);
+                onValueChanged.Invoke(m_IsOn);
             }
         }
     }

@@ -10,12 +10,9 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UploadHandler : IDisposable
+    public class UploadHandler
     {
         public byte[] data { get; protected set; }
-        public string contentType { get; set; }
-
-        public void Dispose() { }
     }
 
     public class UploadHandlerRaw : UploadHandler
@@ -26,20 +23,16 @@ namespace UnityEngine.Networking
         }
     }
 
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         public byte[] data { get; internal set; }
         public string text { get { return data == null ? "" : Encoding.UTF8.GetString(data); } }
-
-        public void Dispose() { }
     }
 
     public class DownloadHandlerBuffer : DownloadHandler { }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
-
         internal void Finish()
         {
             SetDone();
@@ -58,38 +51,18 @@ namespace UnityEngine.Networking
         CancellationTokenSource m_Cancel;
         UnityWebRequestAsyncOperation m_Op;
         volatile bool m_Disposed;
+        readonly string m_Url, m_Method;
 
-        public string url { get; set; }
-        public string method { get; set; }
         public int timeout { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public Result result { get; private set; }
         public string error { get; private set; }
-        public long responseCode { get; private set; }
-        public bool isDone { get; private set; }
 
         public UnityWebRequest(string url, string method)
         {
-            this.url = url;
-            this.method = method;
-        }
-
-        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler) : this(url, method)
-        {
-            this.downloadHandler = downloadHandler;
-            this.uploadHandler = uploadHandler;
-        }
-
-        public static UnityWebRequest Get(string uri)
-        {
-            return new UnityWebRequest(uri, "GET", new DownloadHandlerBuffer(), null);
-        }
-
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            UploadHandler up = new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")) { contentType = "application/x-www-form-urlencoded" };
-            return new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(), up);
+            m_Url = url;
+            m_Method = method;
         }
 
         public void SetRequestHeader(string name, string value)
@@ -108,9 +81,9 @@ namespace UnityEngine.Networking
                 s_Hooked = true;
                 EngineLoop.Ticked += Tick;
             }
-            m_Op = new UnityWebRequestAsyncOperation { webRequest = this };
+            m_Op = new UnityWebRequestAsyncOperation();
             m_Cancel = timeout > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(timeout)) : new CancellationTokenSource();
-            HttpRequestMessage msg = new HttpRequestMessage(new HttpMethod(method), url);
+            HttpRequestMessage msg = new HttpRequestMessage(new HttpMethod(m_Method), m_Url);
             if (uploadHandler != null && uploadHandler.data != null)
             {
                 msg.Content = new ByteArrayContent(uploadHandler.data);
@@ -126,7 +99,7 @@ namespace UnityEngine.Networking
             }
             if (msg.Content != null && msg.Content.Headers.ContentType == null)
             {
-                msg.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler?.contentType ?? "application/octet-stream");
+                msg.Content.Headers.TryAddWithoutValidation("Content-Type", "application/octet-stream");
             }
             CancellationToken token = m_Cancel.Token;
             Task.Run(async () =>
@@ -162,14 +135,12 @@ namespace UnityEngine.Networking
 
         void Finish(long code, byte[] body, string err)
         {
-            responseCode = code;
             if (downloadHandler != null && body != null)
             {
                 downloadHandler.data = body;
             }
             error = err;
             result = err == null ? Result.Success : code >= 400 ? Result.ProtocolError : Result.ConnectionError;
-            isDone = true;
             m_Op.Finish();
         }
 
@@ -183,8 +154,7 @@ namespace UnityEngine.Networking
                 }
                 catch (Exception e)
                 {
-                    EngineLoop.Errors.Add(e);
-                    Debug.LogException(e);
+                    EngineLoop.Report(e);
                 }
             }
         }
@@ -192,12 +162,10 @@ namespace UnityEngine.Networking
         public void Dispose()
         {
             m_Disposed = true;
-            if (m_Op != null && !isDone)
+            if (m_Op != null && !m_Op.isDone)
             {
                 m_Cancel.Cancel();
             }
-            uploadHandler?.Dispose();
-            downloadHandler?.Dispose();
         }
     }
 }

@@ -12,7 +12,6 @@ namespace Ixberex
 		protected Text m_TxtProgress;
 
 		protected CreditTaskData m_Data;
-		protected int m_Index;
 
 		public void UpdateItem(AbstractPanel panel, CreditTaskData data, int index)
 		{
@@ -22,7 +21,6 @@ namespace Ixberex
 
 		public void UpdateItem(AbstractPanel panel, int index)
 		{
-			m_Index = index;
 			if (m_Data == null)
 			{
 				return;

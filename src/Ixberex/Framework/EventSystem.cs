@@ -55,8 +55,7 @@ namespace Ixberex
                     continue;
                 }
                 // A handler whose component was destroyed without unregistering is dropped.
-                UnityEngine.Object owner = copy[i].Target as UnityEngine.Object;
-                if (copy[i].Target is UnityEngine.Object && owner == null)
+                if (UnityExtensions.IsDestroyed(copy[i].Target))
                 {
                     list.Remove(copy[i]);
                     continue;

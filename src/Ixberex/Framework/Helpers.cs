@@ -44,29 +44,41 @@ namespace Ixberex
         /// <summary>(Re)reads the saved data; a fresh T when there is none.</summary>
         public static void Load()
         {
-            string json = PlayerPrefs.GetString(typeof(T).Name, string.Empty);
-            s_Data = null;
-            if (!string.IsNullOrEmpty(json))
-            {
-                try
-                {
-                    s_Data = JsonUtility.FromJson<T>(json);
-                }
-                catch (Exception ex)
-                {
-                    Log.e("DataClassHandler: unreadable " + typeof(T).Name + ": " + ex.Message);
-                }
-            }
-            if (s_Data == null)
-            {
-                s_Data = new T();
-            }
+            s_Data = PrefsJson.Load<T>(typeof(T).Name);
         }
 
         public static void Save()
         {
-            PlayerPrefs.SetString(typeof(T).Name, JsonUtility.ToJson(data));
+            PrefsJson.Save(typeof(T).Name, data);
             PlayerPrefs.Save();
+        }
+    }
+
+    /// <summary>Objects kept in PlayerPrefs as JSON.</summary>
+    public static class PrefsJson
+    {
+        /// <summary>The object saved under key; a fresh T when there is none or it is unreadable.</summary>
+        public static T Load<T>(string key) where T : class, new()
+        {
+            T data = null;
+            string json = PlayerPrefs.GetString(key, string.Empty);
+            if (!string.IsNullOrEmpty(json))
+            {
+                try
+                {
+                    data = JsonUtility.FromJson<T>(json);
+                }
+                catch (Exception ex)
+                {
+                    Log.e("PrefsJson: unreadable " + key + ": " + ex.Message);
+                }
+            }
+            return data ?? new T();
+        }
+
+        public static void Save(string key, object data)
+        {
+            PlayerPrefs.SetString(key, JsonUtility.ToJson(data));
         }
     }
 
@@ -118,6 +130,12 @@ namespace Ixberex
             }
         }
 
+        /// <summary>True for a Unity object that was destroyed (it compares equal to null).</summary>
+        public static bool IsDestroyed(object target)
+        {
+            return target is UnityEngine.Object unityObject && unityObject == null;
+        }
+
         public static void ResetTrans(this Transform trans)
         {
             trans.localPosition = Vector3.zero;
@@ -163,17 +181,7 @@ namespace Ixberex
             return new BigInteger(value);
         }
 
-        public static explicit operator BigInteger(long value)
-        {
-            return new BigInteger(value);
-        }
-
         public static explicit operator BigInteger(float value)
-        {
-            return new BigInteger((long)Math.Round(value));
-        }
-
-        public static explicit operator BigInteger(double value)
         {
             return new BigInteger((long)Math.Round(value));
         }

@@ -58,8 +58,7 @@ namespace Ixberex
                     continue;
                 }
                 // An observer whose component was destroyed is dropped.
-                UnityEngine.Object unityObject = observer as UnityEngine.Object;
-                if (observer is UnityEngine.Object && unityObject == null)
+                if (UnityExtensions.IsDestroyed(observer))
                 {
                     m_Observers.Remove(observer);
                     continue;

@@ -171,7 +171,7 @@ namespace Ixberex
         public GameObject ShowUIEffect(string effectName, Vector3 position, float seconds)
         {
             GameObject go = new GameObject(effectName);
-            UIRoot root = TMonoSingleton<UIMgr>.S.uiRoot;
+            UIRoot root = TMonoSingleton<UIRoot>.S;
             if (root != null && root.panelRoot != null)
             {
                 go.transform.SetParent(root.panelRoot, false);

@@ -9,7 +9,6 @@ namespace Ixberex
     public class AbstractPanel : MonoBehaviour
     {
         private string m_UIName;
-        private bool m_Inited;
         private bool m_Closed;
         private Action m_OnClosed;
         private readonly List<KeyValuePair<int, OnEvent>> m_Events = new List<KeyValuePair<int, OnEvent>>();
@@ -110,13 +109,9 @@ namespace Ixberex
             }
         }
 
+        // UIMgr calls it once, when it creates the panel.
         internal void InitPanel()
         {
-            if (m_Inited)
-            {
-                return;
-            }
-            m_Inited = true;
             OnUIInit();
         }
 

@@ -15,8 +15,8 @@ namespace Ixberex
         PROCESS_AND_BLOCK,
     }
 
-    /// <summary>The UI root: its camera and the canvas the panels live under.</summary>
-    public class UIRoot : MonoBehaviour
+    /// <summary>The UI root (from the prefab "UIRoot"): its camera and the canvas the panels live under.</summary>
+    public class UIRoot : TMonoSingleton<UIRoot>
     {
         public Camera uiCamera;
         public Transform panelRoot;
@@ -27,23 +27,6 @@ namespace Ixberex
     {
         private static readonly object[] s_NoArgs = new object[0];
         private readonly List<AbstractPanel> m_Panels = new List<AbstractPanel>();
-        private UIRoot m_UIRoot;
-
-        public UIRoot uiRoot
-        {
-            get
-            {
-                if (m_UIRoot == null)
-                {
-                    m_UIRoot = FindObjectOfType<UIRoot>();
-                }
-                if (m_UIRoot == null)
-                {
-                    m_UIRoot = CreateUIRoot();
-                }
-                return m_UIRoot;
-            }
-        }
 
         public AbstractPanel OpenPanel<T>(T id, params object[] args)
         {
@@ -84,7 +67,7 @@ namespace Ixberex
                     Log.e("UIMgr: no panel prefab UI/" + name);
                     return null;
                 }
-                GameObject go = Instantiate(prefab, uiRoot.panelRoot);
+                GameObject go = Instantiate(prefab, TMonoSingleton<UIRoot>.S.panelRoot);
                 go.name = name;
                 panel = go.GetComponent<AbstractPanel>();
                 if (panel == null)
@@ -142,31 +125,6 @@ namespace Ixberex
                     break;
                 }
             }
-        }
-
-        private UIRoot CreateUIRoot()
-        {
-            GameObject prefab = Resources.Load<GameObject>("UIRoot");
-            if (prefab != null)
-            {
-                GameObject go = Instantiate(prefab);
-                go.name = "UIRoot";
-                UIRoot root = go.GetComponent<UIRoot>();
-                if (root != null)
-                {
-                    return root;
-                }
-                Destroy(go);
-            }
-            UIRoot newRoot = new GameObject("UIRoot").AddComponent<UIRoot>();
-            GameObject cam = new GameObject("UICamera");
-            cam.transform.SetParent(newRoot.transform, false);
-            newRoot.uiCamera = cam.AddComponent<Camera>();
-            GameObject canvas = new GameObject("Canvas");
-            canvas.transform.SetParent(newRoot.transform, false);
-            canvas.AddComponent<Canvas>().worldCamera = newRoot.uiCamera;
-            newRoot.panelRoot = canvas.transform;
-            return newRoot;
         }
     }
 }

@@ -40,9 +40,9 @@ namespace Ixberex
         }
 
         /// <summary>Pays amount yuan out; on success takes it from the balance and marks the withdrawn item.</summary>
-        public void RedPack(double amount)
+        public void RedPack(float amount)
         {
-            bool ok = Client.CallStatic<bool>("payout", (float)amount);
+            bool ok = Client.CallStatic<bool>("payout", amount);
             Log.i("WeShareMgr payout " + amount + ": " + ok);
             if (!ok)
             {

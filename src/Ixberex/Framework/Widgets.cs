@@ -58,13 +58,7 @@ namespace Ixberex
     /// <summary>Image shown from a url; here it only keeps the url (no download).</summary>
     public class NetImageView : MonoBehaviour
     {
-        private string m_ImageUrl;
-
-        public string imageUrl
-        {
-            get { return m_ImageUrl; }
-            set { m_ImageUrl = value; }
-        }
+        public string imageUrl { get; set; }
     }
 
     /// <summary>Base of UI items bound to a world position.</summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using Ixberex;
 using UnityEngine;
 
@@ -25,17 +24,13 @@ namespace SydaTia.Game
         {
             if (m_DataList == null)
             {
-                m_DataList = new List<TDReward>();
-                foreach (var row in TableReader.Read("TDRewardTable", out _))
+                m_DataList = TableReader.Read("TDRewardTable", out _).ConvertAll(row => new TDReward
                 {
-                    m_DataList.Add(new TDReward
-                    {
-                        day = TableReader.ToInt(row["day"]),
-                        dailyRewardMax = TableReader.ToFloat(row["dailyRewardMax"]),
-                        singleRewardMax = TableReader.ToFloat(row["singleRewardMax"]),
-                        singleRewardMin = TableReader.ToFloat(row["singleRewardMin"]),
-                    });
-                }
+                    day = TableReader.ToInt(row["day"]),
+                    dailyRewardMax = TableReader.ToFloat(row["dailyRewardMax"]),
+                    singleRewardMax = TableReader.ToFloat(row["singleRewardMax"]),
+                    singleRewardMin = TableReader.ToFloat(row["singleRewardMin"]),
+                });
             }
             return TableReader.FindAtOrBelow(m_DataList, day, x => x.day);
         }
@@ -58,15 +53,11 @@ namespace SydaTia.Game
         {
             if (m_DataList == null)
             {
-                m_DataList = new List<TDClassicModeLevel>();
-                foreach (var row in TableReader.Read("TDClassicModeLevelTable", out _))
+                m_DataList = TableReader.Read("TDClassicModeLevelTable", out _).ConvertAll(row => new TDClassicModeLevel
                 {
-                    m_DataList.Add(new TDClassicModeLevel
-                    {
-                        level = TableReader.ToInt(row["level"]),
-                        score = TableReader.ToInt(row["score"]),
-                    });
-                }
+                    level = TableReader.ToInt(row["level"]),
+                    score = TableReader.ToInt(row["score"]),
+                });
             }
             return TableReader.FindAtOrBelow(m_DataList, level, x => x.level);
         }
@@ -164,7 +155,7 @@ namespace SydaTia.Game
     {
         private static Dictionary<string, Dictionary<int, TDMainTask>> m_Tables = new Dictionary<string, Dictionary<int, TDMainTask>>();
 
-        public static TDMainTask GetData(int id, string tableName = "TDMainTaskTable")
+        public static TDMainTask GetData(int id, string tableName)
         {
             if (!m_Tables.TryGetValue(tableName, out var table))
             {

@@ -1,6 +1,4 @@
-using System;
 using Ixberex;
-using UnityEngine;
 
 namespace SydaTia.Game
 {
@@ -19,61 +17,32 @@ namespace SydaTia.Game
 
         public ClassicModeData GetClassicModeData()
         {
-            if (m_ClassicModeData == null)
-            {
-                m_ClassicModeData = Load<ClassicModeData>();
-            }
-            return m_ClassicModeData;
+            return m_ClassicModeData ?? (m_ClassicModeData = Load<ClassicModeData>());
         }
 
         public CubeModeData GetCubeModeData()
         {
-            if (m_CubeModeData == null)
-            {
-                m_CubeModeData = Load<CubeModeData>();
-            }
-            return m_CubeModeData;
+            return m_CubeModeData ?? (m_CubeModeData = Load<CubeModeData>());
         }
 
         public PlayerInfoData GetPlayerInfoData()
         {
-            if (m_PlayerInfoData == null)
-            {
-                m_PlayerInfoData = Load<PlayerInfoData>();
-            }
-            return m_PlayerInfoData;
+            return m_PlayerInfoData ?? (m_PlayerInfoData = Load<PlayerInfoData>());
         }
 
         public MainTaskData GetMainTaskData()
         {
-            if (m_MainTaskData == null)
-            {
-                m_MainTaskData = Load<MainTaskData>();
-            }
-            return m_MainTaskData;
+            return m_MainTaskData ?? (m_MainTaskData = Load<MainTaskData>());
         }
 
         public void Save(object data)
         {
-            PlayerPrefs.SetString(KEY_PREFIX + data.GetType().Name, JsonUtility.ToJson(data));
+            PrefsJson.Save(KEY_PREFIX + data.GetType().Name, data);
         }
 
-        private T Load<T>() where T : class, new()
+        private static T Load<T>() where T : class, new()
         {
-            T data = null;
-            string json = PlayerPrefs.GetString(KEY_PREFIX + typeof(T).Name, "");
-            if (!string.IsNullOrEmpty(json))
-            {
-                try
-                {
-                    data = JsonUtility.FromJson<T>(json);
-                }
-                catch (Exception e)
-                {
-                    Log.e("GameDataMgr: bad saved " + typeof(T).Name + ": " + e.Message);
-                }
-            }
-            return data ?? new T();
+            return PrefsJson.Load<T>(KEY_PREFIX + typeof(T).Name);
         }
     }
 }

@@ -30,20 +30,11 @@ namespace SydaTia.Game
             m_TargetValue = (T)Convert.ChangeType(targetValue, typeof(T), CultureInfo.InvariantCulture);
         }
 
-        public virtual bool IsFinished()
-        {
-            return false;
-        }
+        public abstract bool IsFinished();
 
-        public virtual string GetCurrentValue()
-        {
-            return "0";
-        }
+        public abstract string GetCurrentValue();
 
-        public virtual string GetTargetValue()
-        {
-            return Convert.ToString(m_TargetValue, CultureInfo.InvariantCulture);
-        }
+        public abstract string GetTargetValue();
     }
 
     /// <summary>

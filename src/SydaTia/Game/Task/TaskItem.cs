@@ -53,13 +53,13 @@ namespace SydaTia.Game
             return m_Checker != null && m_Checker.IsFinished();
         }
 
+        /// <summary>Gives the reward; MainTaskMgr.ClaimReward saves the claim.</summary>
         public void ClaimReward()
         {
             if (m_RewardHandler != null)
             {
                 m_RewardHandler.OnRewardClaimed();
             }
-            TSingleton<GameDataMgr>.S.GetMainTaskData().OnTaskRewardClaimed(m_Id);
         }
 
         private static T Create<T>(string className) where T : class
