@@ -120,11 +120,9 @@ namespace Tests
         {
             Game.Fresh();
             D.withdrawData.lstItems.Clear();
-            D.withdrawData.exchangeRate = 0;
             var fetched = On(CreditEventID.OnCreditWithdrawInfoFetched);
             M.GetWithdrawInfos();
             Assert.True(Game.Until(() => fetched.Count == 1));
-            Assert.Equal(100f, D.withdrawData.exchangeRate);
             Assert.Equal(new[] { "w0", "w1", "w2", "w3", "w4", "w5" }, D.withdrawData.lstItems.Select(i => i.id));
             Assert.Equal((30f, 3000), (D.withdrawData.lstItems[0].cash, D.withdrawData.lstItems[0].needPt));
 
@@ -162,7 +160,7 @@ namespace Tests
             var records = On(CreditEventID.OnCreditInviteInfoFetched);
             Game.Click("ClaimBtn");
             Assert.True(Game.Until(() => records.Count == 1));
-            Assert.Equal((1, 1, 1), (J.m_InviteTotal, J.m_InviteValid, J.m_CurrentDrawCount));
+            Assert.Equal((1, 1), (J.m_InviteValid, J.m_CurrentDrawCount));
             Game.NoErrors();
         }
 

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using CreditServerStub;
+using HedgehogTeam.EasyTouch;
 using Ixberex;
 using SydaTia.Game;
 using UnityEngine;
@@ -33,6 +34,11 @@ namespace Tests
         public static void Restart(bool start = true, int seed = 1)
         {
             EngineLoop.Reset();
+            // The old InputMgr's subscriptions to EasyTouch's static events end with the old program.
+            foreach (FieldInfo field in typeof(EasyTouch).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+            {
+                field.SetValue(null, null);
+            }
             foreach (Type type in typeof(GameInit).Assembly.GetTypes())
             {
                 for (Type b = type.BaseType; b != null; b = b.BaseType)

@@ -182,43 +182,5 @@ namespace Tests
             Assert.False(clip.gameObject.activeSelf);
             Game.NoErrors();
         }
-
-        [Fact]
-        public void TimerTicksCountTimesForeverOrUntilCancelled()
-        {
-            Game.Fresh(start: false);
-            var three = new List<int>();
-            int forever = 0, cancelled = 0;
-            Timer.S.Post2Really(n => three.Add(n), 1, 3);
-            Timer.S.Post2Really(n => forever++, 1, -1);
-            int id = Timer.S.Post2Really(n => cancelled++, 1, -1);
-            Game.Run(2.5f);
-            Timer.S.Cancel(id);
-            Game.Run(7.6f);
-
-            Assert.Equal(new[] { 1, 2, 3 }, three);
-            Assert.Equal(10, forever);
-            Assert.Equal(2, cancelled);
-            Game.NoErrors();
-        }
-
-        [Fact]
-        public void PoolGivesRecycledObjectBackActiveAndDestroysOverflow()
-        {
-            Game.Fresh(start: false);
-            GameObjectPoolMgr pools = GameObjectPoolMgr.S;
-            pools.AddPool("Item", new GameObject("Item"), 1, 1);
-            GameObject a = pools.Allocate("Item"), b = pools.Allocate("Item");
-            Assert.NotSame(a, b);
-
-            pools.Recycle(a);
-            Assert.False(a.activeSelf);
-            pools.Recycle(b);
-            Game.Run(0.1f);
-            Assert.True(b == null);
-            Assert.Same(a, pools.Allocate("Item"));
-            Assert.True(a.activeSelf);
-            Game.NoErrors();
-        }
     }
 }

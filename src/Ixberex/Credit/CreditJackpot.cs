@@ -26,7 +26,6 @@ namespace Ixberex
 		public float m_SuperPhoneChip;
 		public int m_DrawnCount;
 		public int m_CurrentDrawCount;
-		public int m_InviteTotal;
 		public int m_InviteValid;
 		public List<CreditDrawItemData> m_DrawItems = new List<CreditDrawItemData>();
 
@@ -79,7 +78,6 @@ namespace Ixberex
 		// Each valid invite gives one draw.
 		public void UpdateInviteData(CreditHttpPortData.Get_Invitation_Record.DataReceive data)
 		{
-			m_InviteTotal = data.data.total;
 			m_InviteValid = data.data.valid;
 			m_CurrentDrawCount = Math.Max(0, m_InviteValid - m_DrawnCount);
 			DataClassHandler<CreditJackpotData>.Save();

@@ -73,7 +73,6 @@ namespace Ixberex
 	[Serializable]
 	public class CreditWithdrawData
 	{
-		public float exchangeRate = 100f;
 		public List<CreditWithdrawItemData> lstItems = new List<CreditWithdrawItemData>
 		{
 			new CreditWithdrawItemData("w0", 30f, 3000),
@@ -86,7 +85,6 @@ namespace Ixberex
 
 		public void UpdateNetData(float rate, List<CreditHttpPortData.Get_Withdraw_Info.WithdrawMission> missions)
 		{
-			exchangeRate = rate;
 			if (missions != null && missions.Count > 0)
 			{
 				lstItems = missions.ConvertAll(m => new CreditWithdrawItemData(m.id, m.cash, m.need_coin));

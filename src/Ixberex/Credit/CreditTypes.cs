@@ -68,9 +68,9 @@ namespace Ixberex
 		static CreditHttpConfig()
 		{
 			TextAsset asset = Resources.Load<TextAsset>("Config/CreditHttpConfig");
-			Conf conf = asset != null ? JsonUtility.FromJson<Conf>(asset.text) : null;
-			serverUrl = conf?.serverUrl ?? "http://127.0.0.1:18480/";
-			wxAppid = conf?.wxAppid ?? "";
+			Conf conf = JsonUtility.FromJson<Conf>(asset.text);
+			serverUrl = conf.serverUrl;
+			wxAppid = conf.wxAppid;
 		}
 	}
 

@@ -52,18 +52,7 @@ namespace Ixberex
             {
                 if (s_Instance == null)
                 {
-                    TextAsset asset = Resources.Load<TextAsset>(PATH);
-                    if (asset != null)
-                    {
-                        s_Instance = JsonUtility.FromJson<SDKConfig>(asset.text);
-                    }
-                    else
-                    {
-                        Log.e("SDKConfig: missing Resources/" + PATH);
-                    }
-                    s_Instance = s_Instance ?? new SDKConfig();
-                    s_Instance.buglyConfig = s_Instance.buglyConfig ?? new BuglyConfig();
-                    s_Instance.dataAnalysisConfig = s_Instance.dataAnalysisConfig ?? new DataAnalysisConfig();
+                    s_Instance = JsonUtility.FromJson<SDKConfig>(Resources.Load<TextAsset>(PATH).text);
                 }
                 return s_Instance;
             }

@@ -54,12 +54,6 @@ namespace Ixberex
                 {
                     continue;
                 }
-                // A handler whose component was destroyed without unregistering is dropped.
-                if (UnityExtensions.IsDestroyed(copy[i].Target))
-                {
-                    list.Remove(copy[i]);
-                    continue;
-                }
                 copy[i](id, param ?? s_NoArgs);
             }
         }

@@ -130,12 +130,6 @@ namespace Ixberex
             }
         }
 
-        /// <summary>True for a Unity object that was destroyed (it compares equal to null).</summary>
-        public static bool IsDestroyed(object target)
-        {
-            return target is UnityEngine.Object unityObject && unityObject == null;
-        }
-
         public static void ResetTrans(this Transform trans)
         {
             trans.localPosition = Vector3.zero;

@@ -57,12 +57,6 @@ namespace Ixberex
                 {
                     continue;
                 }
-                // An observer whose component was destroyed is dropped.
-                if (UnityExtensions.IsDestroyed(observer))
-                {
-                    m_Observers.Remove(observer);
-                    continue;
-                }
                 call(observer);
             }
         }
