@@ -148,7 +148,7 @@ namespace Tests
             Assert.True(Game.IsOpen(UIID.CubeModeToolPanel));
             Game.Run(0.2f);
             Assert.False(Game.IsOpen(UIID.CubeModeToolPanel));
-            Assert.True(Game.IsOpen(UIID.GameOverPanel)); // the hide's end re-checked the stuck board
+            Assert.True(Game.IsOpen(UIID.CubeModeRevivePanel)); // the hide's end re-checked the stuck board
             Game.NoErrors();
         }
 

@@ -118,14 +118,17 @@ namespace Tests
         }
 
         [Fact]
-        public void GetBonusPanelClosesAfterThreeSecondsAndCountsTowardTheDay()
+        public void HomeClaimShowsBonusMgrAmountClosableAfterThreeSecondsAndCountsTowardTheDay()
         {
             Game.Fresh();
-            UIMgr.S.OpenPanel(UIID.GetBonusPanel, 50); // nothing in the game opens it
-            Game.Run(0.5f);
-            Assert.Equal("0.5元", Game.Text("TxtBonusValue"));
+            PastCooldown();
+            Game.Click("PauseBtn");
+            Game.Click("HomeBtn");
+            Game.Click("ClaimBtn");
+            float bonus = Player.GetDailyBonusValue();
+            Assert.InRange(bonus, 0.5f, 3f); // a day-1 roll
+            Assert.Equal(bonus + "元", Game.Text("TxtBonusValue"));
             Assert.Equal("3", Game.Text("TxtBtnClose"));
-            Assert.Equal(0.5f, Player.GetDailyBonusValue());
             Game.Click("BtnClose");
             Assert.True(Game.IsOpen(UIID.GetBonusPanel));
             Game.Run(2.1f);
@@ -133,10 +136,9 @@ namespace Tests
             Game.Click("BtnClose");
             Assert.False(Game.IsOpen(UIID.GetBonusPanel));
 
-            UIMgr.S.OpenPanel(UIID.GetBonusPanel, 0);
-            Game.Run(0.5f);
+            Game.Click("ClaimBtn"); // in the cooldown BonusMgr answers -1: the panel's floor
             Assert.Equal("0.01元", Game.Text("TxtBonusValue"));
-            Assert.Equal(0.51f, Player.GetDailyBonusValue(), 4);
+            Assert.Equal(bonus + 0.01f, Player.GetDailyBonusValue(), 4);
             Game.NoErrors();
         }
 

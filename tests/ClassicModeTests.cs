@@ -97,7 +97,7 @@ namespace Tests
         }
 
         [Fact]
-        public void HomeShowsBalanceStartsBothModesAndClaimOpensWithdraw()
+        public void HomeShowsBalanceAndStartsBothModes()
         {
             Game.Fresh(false);
             PlayerPrefs.SetFloat("RedPack", 1234);
@@ -123,11 +123,6 @@ namespace Tests
             Assert.False(Game.IsOpen(UIID.MainGamePanel));
             Assert.Empty(Tiles());
             Assert.Equal(64, Object.FindObjectsOfType<CubeGridItem>().Length);
-
-            Game.Click("PauseBtn");
-            Game.Click("HomeBtn");
-            Game.Click("ClaimBtn");
-            Assert.True(Game.IsOpen(UIID.WithdrawPanel));
             Game.NoErrors();
         }
 

@@ -424,7 +424,7 @@ namespace SydaTia.Game
                    if (GameDataMgr.S.GetCubeModeData().changeCount <= 0 && GameDataMgr.S.GetCubeModeData().hammerCount <= 0)
                    {
                        m_GameOver = true;
-                       UIMgr.S.OpenPanel(UIID.GameOverPanel);
+                       UIMgr.S.OpenPanel(UIID.CubeModeRevivePanel);
                    }
                }
             }

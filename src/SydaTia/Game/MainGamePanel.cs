@@ -35,7 +35,7 @@ namespace SydaTia.Game
             m_ClaimBtn.onClick.AddListener(() =>
             {
                 TMonoSingleton<AudioMgr>.S.PlaySound("logo_btn");
-                TMonoSingleton<UIMgr>.S.OpenPanel(UIID.WithdrawPanel);
+                TMonoSingleton<UIMgr>.S.OpenPanel(UIID.GetBonusPanel, Mathf.RoundToInt(TSingleton<BonusMgr>.S.GetBonusValue() * 100));
             });
         }
         private void RegisterEvent()
