@@ -253,9 +253,9 @@ namespace Example
             }
             else if (cell != null)
             {
-                // The piece's first cell is dragged over the target cell.
+                // The piece is pressed on its first cell, which is dragged over the target cell.
                 Camera cam = Camera.main;
-                Press(view, cam.WorldToScreenPoint(view.transform.position), cam.WorldToScreenPoint(cell.transform.position), () => cam.WorldToScreenPoint(first.transform.position));
+                Press(view, cam.WorldToScreenPoint(first.transform.position), cam.WorldToScreenPoint(cell.transform.position), () => cam.WorldToScreenPoint(first.transform.position));
             }
         }
 
@@ -277,9 +277,21 @@ namespace Example
             }
         }
 
-        /// <summary>Pointer down at start, drags until the dragged thing (a screen point) lies on the target, pointer up.</summary>
+        /// <summary>Pointer down at start, drags until the dragged thing (a screen point) lies on the target, pointer up;
+        /// as Unity's EventSystem, only when the top-most raycast target at start is the handler or a child of it.</summary>
         static void Press(MonoBehaviour handler, Vector2 start, Vector2 target, Func<Vector3> dragged)
         {
+            GameObject hit = EventSystemRaycast.Top(start);
+            Transform on = hit != null ? hit.transform : null;
+            while (on != null && on != handler.transform)
+            {
+                on = on.parent;
+            }
+            if (on == null)
+            {
+                Out.WriteLine("? the press on " + handler.name + " lands on " + (hit != null ? hit.name : "nothing"));
+                return;
+            }
             var ev = new PointerEventData { position = start, pressPosition = start };
             ((IPointerDownHandler)handler).OnPointerDown(ev);
             EngineLoop.Step(FRAME);

@@ -127,6 +127,30 @@ namespace Tests
         }
 
         [Fact]
+        public void TouchOverAnOpenPanelReachesThePanelNotTheBoardBehindIt()
+        {
+            Classic();
+            ClassicGridItem tile = Tile(true);
+            Game.Click("PauseBtn");
+            Tap(tile);
+            Assert.Equal((100, 0), (Tiles().Length, Data.score));
+            Game.Click("ResumeBtn");
+            Tap(tile);
+            Assert.True(Tiles().Length < 100 && Data.score > 0);
+
+            Game.Click("PauseBtn");
+            Game.Click("HomeBtn");
+            Game.Click("CubeModeBtn");
+            Game.Click("PauseBtn");
+            Host.Drag(0, 3, 3);
+            Assert.Equal(0, Game.FilledCells());
+            Game.Click("ResumeBtn");
+            Host.Drag(0, 3, 3);
+            Assert.True(Game.FilledCells() > 0);
+            Game.NoErrors();
+        }
+
+        [Fact]
         public void TapClearsGroupWithRisingPointsDropsTilesAndHintsAfterIdle()
         {
             Classic();
@@ -186,6 +210,11 @@ namespace Tests
             Assert.Equal(100, Tiles().Length);
             Assert.Equal(success ? "2" : "5", Game.Text("LevelText"));
             Assert.Equal(success ? "3000" : "9000", Game.Text("TargetScoreText"));
+            if (success)
+            {
+                Assert.True(Game.IsOpen(UIID.ModeLevelCompletePanel)); // the next level's red pack offer, over the board
+                Game.Click("CloseBtn");
+            }
             Tap(Tile(true));
             Assert.True(Tiles().Length < 100);
             Game.NoErrors();

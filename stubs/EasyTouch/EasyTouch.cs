@@ -1,5 +1,7 @@
-// Stand-in for the EasyTouch plug-in (HedgehogTeam.EasyTouch): taps raised by the host through RaiseTouch.
+// Stand-in for the EasyTouch plug-in (HedgehogTeam.EasyTouch): taps raised by the host through RaiseTouch; a touch is
+// over the GUI when a raycast-target UI Graphic covers its point, as EasyTouch's UI detection finds over Unity's UI.
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace HedgehogTeam.EasyTouch
 {
@@ -10,7 +12,7 @@ namespace HedgehogTeam.EasyTouch
 
         public bool IsOverUIElement()
         {
-            return false;
+            return EventSystemRaycast.UI(startPosition) != null;
         }
     }
 
@@ -33,9 +35,10 @@ namespace HedgehogTeam.EasyTouch
         // A tap: TouchStart, TouchDown and TouchUp at one screen point.
         public static void RaiseTouch(Vector2 screenPos)
         {
-            On_TouchStart?.Invoke(new Gesture { startPosition = screenPos });
-            On_TouchDown?.Invoke(new Gesture { startPosition = screenPos });
-            On_TouchUp?.Invoke(new Gesture { startPosition = screenPos });
+            bool overGui = EventSystemRaycast.UI(screenPos) != null;
+            On_TouchStart?.Invoke(new Gesture { startPosition = screenPos, isOverGui = overGui });
+            On_TouchDown?.Invoke(new Gesture { startPosition = screenPos, isOverGui = overGui });
+            On_TouchUp?.Invoke(new Gesture { startPosition = screenPos, isOverGui = overGui });
         }
     }
 }

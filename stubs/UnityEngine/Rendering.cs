@@ -130,6 +130,13 @@ namespace UnityEngine
             localPoint = Transform.Div(w - rect.position, rect.lossyScale);
             return true;
         }
+
+        // The rect is centred on its position (pivot 0.5, 0.5).
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        {
+            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local);
+            return Math.Abs(local.x) <= rect.sizeDelta.x / 2f && Math.Abs(local.y) <= rect.sizeDelta.y / 2f;
+        }
     }
 
     public class Renderer : Component

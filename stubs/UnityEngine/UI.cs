@@ -1,4 +1,4 @@
-// Stands in for part of the Unity engine: UnityEngine.UI (Graphic, Image, Text, Selectable, Button, Toggle, ToggleGroup, ScrollRect); nothing is drawn.
+// Stands in for part of the Unity engine: UnityEngine.UI (Graphic with raycastTarget, Image, Text, Selectable, Button, Toggle, ToggleGroup, ScrollRect); nothing is drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -10,6 +10,7 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         public Color color { get; set; } = Color.white;
+        public bool raycastTarget { get; set; } = true;
     }
 
     public class Image : Graphic
