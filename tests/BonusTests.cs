@@ -179,18 +179,22 @@ namespace Tests
             Game.Click("BtnWithdraw");
             Game.Click("BtnBind");
             Assert.Equal(WeChatClientStub.Nickname, Game.Text("TxtWechat"));
+            DataClassHandler<CreditLocalData>.data.SetPtCount((BigInteger)29);
             Game.Click("BtnWithdraw");
             Assert.Equal(new[] { "请先绑定微信", "额度不足，无法提现" }, ChannelClientStub.Tips);
+            Assert.False(Game.IsOpen(CreditUI.CreditWithdrawCommitPanel));
 
-            DataClassHandler<CreditLocalData>.data.SetPtCount((BigInteger)5000);
-            Assert.Equal("50", Game.Text("TxtTokens"));
+            DataClassHandler<CreditLocalData>.data.SetPtCount((BigInteger)131);
+            Assert.Equal("1.6", Game.Text("TxtTokens"));
             Game.Click("BtnWithdraw");
             Assert.True(Game.IsOpen(CreditUI.CreditWithdrawCommitPanel));
             Assert.Equal((0, 30f), (AdsManager.RedPackItemID, AdsManager.RedPackNum));
-
-            CreditServerMgr.S.WithdrawRequest("w0", "name", "id");
-            Assert.Equal(4970f, Balance);
-            Assert.Equal("49.7", Game.Text("TxtTokens"));
+            Assert.Equal("0.3元", Game.Text("TxtCash"));
+            Game.Click("BtnConfirm");
+            Assert.False(Game.IsOpen(CreditUI.CreditWithdrawCommitPanel));
+            Assert.Equal(130f, Balance);
+            Assert.Equal("1.3", Game.Text("TxtTokens"));
+            Assert.Equal(0, PlayerPrefs.GetInt("RedPackItem0", -1));
             Game.Click("BtnWithdraw");
             Assert.Equal("你已经领取过了", ChannelClientStub.Tips[^1]);
             Assert.Equal("1元", Game.Text("TxtCash"));

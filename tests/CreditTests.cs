@@ -201,8 +201,10 @@ namespace Tests
             D.userId = user;
             Assert.True(M.RequestExchange("w5", "a@b.c"));
             Assert.True(Game.Until(() => Game.IsOpen(CreditUI.CreditCommonPopPanel)));
+            Assert.Equal("金币不足", Game.Text("TxtMsg"));
             Assert.Equal(b, Bal);
-            UIMgr.S.ClosePanelAsUIID(CreditUI.CreditCommonPopPanel);
+            Game.Click("BtnClose");
+            Assert.False(Game.IsOpen(CreditUI.CreditCommonPopPanel));
 
             D.userId = null;
             M.RegisterWechat(CreditHttpConfig.wxAppid, "");

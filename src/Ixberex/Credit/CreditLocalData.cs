@@ -25,10 +25,10 @@ namespace Ixberex
 			get { return PlayerPrefs.GetFloat(PT_KEY, 0f).ToString("0", CultureInfo.InvariantCulture); }
 		}
 
-		// The balance in yuan.
+		// The balance in hundredths, the unit of the withdraw items' cash.
 		public float GetPts()
 		{
-			return PlayerPrefs.GetFloat(PT_KEY, 0f) / 100f;
+			return PlayerPrefs.GetFloat(PT_KEY, 0f);
 		}
 
 		// Adds delta (hundredths) to the balance.
