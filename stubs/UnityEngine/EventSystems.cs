@@ -27,12 +27,16 @@ namespace UnityEngine.EventSystems
             foreach (var go in EngineLoop.s_Objects.ToArray())
             {
                 var canvas = go.GetComponent<Canvas>();
+                if (canvas == null || !go.activeInHierarchy)
+                {
+                    continue;
+                }
                 var parent = go.transform.m_Parent;
                 while (parent is not null && parent.GetComponent<Canvas>() == null)
                 {
                     parent = parent.m_Parent;
                 }
-                if (canvas != null && parent is null && go.activeInHierarchy)
+                if (parent is null)
                 {
                     top = Top(go.transform, screenPoint, canvas.worldCamera) ?? top;
                 }
@@ -43,8 +47,13 @@ namespace UnityEngine.EventSystems
         // The UI first, else the 2D collider under the point on the main camera (Physics2DRaycaster); null when neither.
         public static GameObject Top(Vector2 screenPoint)
         {
+            var ui = UI(screenPoint);
+            if (ui != null)
+            {
+                return ui;
+            }
             var hit = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(screenPoint), Vector2.zero);
-            return UI(screenPoint) ?? (hit.collider != null ? hit.collider.gameObject : null);
+            return hit.collider != null ? hit.collider.gameObject : null;
         }
 
         // Children are drawn after (over) their parent, later siblings over earlier ones.
