@@ -201,14 +201,20 @@ namespace Example
 
         public static void Click(string name)
         {
-            Button off = null;
+            Selectable off = null;
             foreach (Transform panel in Enumerable.Reverse(Panels()))
             {
-                foreach (Button button in panel.GetComponentsInChildren<Button>())
+                foreach (Selectable button in panel.GetComponentsInChildren<Button>().Concat<Selectable>(panel.GetComponentsInChildren<Toggle>()))
                 {
                     if (button.name == name && button.enabled && button.interactable)
                     {
-                        button.onClick.Invoke();
+                        if (button is Toggle toggle)
+                        {
+                            // As Unity's Toggle on a click; the group keeps its last one on unless allowSwitchOff.
+                            toggle.isOn = !toggle.isOn;
+                            return;
+                        }
+                        ((Button)button).onClick.Invoke();
                         return;
                     }
                     off = button.name == name ? button : off;
@@ -343,6 +349,10 @@ namespace Example
                 foreach (Button button in panel.GetComponentsInChildren<Button>().Where(b => b.enabled))
                 {
                     o.Append(" " + button.name + (button.interactable ? "" : "(off)"));
+                }
+                foreach (Toggle toggle in panel.GetComponentsInChildren<Toggle>().Where(t => t.enabled))
+                {
+                    o.Append(" " + toggle.name + (toggle.isOn ? "(on)" : "") + (toggle.interactable ? "" : "(off)"));
                 }
                 o.AppendLine();
             }

@@ -200,6 +200,12 @@ namespace Tests
             Game.Click("BtnWithdraw");
             Assert.Equal("你已经领取过了", ChannelClientStub.Tips[^1]);
             Assert.Equal("1元", Game.Text("TxtCash"));
+            Game.Click("Item1");
+            Game.Click("BtnWithdraw");
+            Assert.Equal("提现超额", ChannelClientStub.Tips[^1]);
+            Assert.Equal((1, 100f), (AdsManager.RedPackItemID, AdsManager.RedPackNum));
+            Assert.True(Game.IsOpen(CreditUI.CreditWithdrawCommitPanel));
+            Assert.Equal("1元", Game.Text("TxtCash"));
             Game.Click("BtnBack");
             Game.NoErrors();
         }
