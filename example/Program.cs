@@ -199,12 +199,15 @@ namespace Example
             return list;
         }
 
+        /// <summary>What a click reaches on a panel: its buttons, then its toggles.</summary>
+        static IEnumerable<Selectable> Selectables(Transform panel) => panel.GetComponentsInChildren<Button>().Concat<Selectable>(panel.GetComponentsInChildren<Toggle>());
+
         public static void Click(string name)
         {
             Selectable off = null;
             foreach (Transform panel in Enumerable.Reverse(Panels()))
             {
-                foreach (Selectable button in panel.GetComponentsInChildren<Button>().Concat<Selectable>(panel.GetComponentsInChildren<Toggle>()))
+                foreach (Selectable button in Selectables(panel))
                 {
                     if (button.name == name && button.enabled && button.interactable)
                     {
@@ -288,12 +291,7 @@ namespace Example
         static void Press(MonoBehaviour handler, Vector2 start, Vector2 target, Func<Vector3> dragged)
         {
             GameObject hit = EventSystemRaycast.Top(start);
-            Transform on = hit != null ? hit.transform : null;
-            while (on != null && on != handler.transform)
-            {
-                on = on.parent;
-            }
-            if (on == null)
+            if (hit == null || !hit.transform.IsChildOf(handler.transform))
             {
                 Out.WriteLine("? the press on " + handler.name + " lands on " + (hit != null ? hit.name : "nothing"));
                 return;
@@ -346,13 +344,9 @@ namespace Example
                     o.Append("  " + text.name + " \"" + text.text.Replace("\n", " / ") + "\"");
                 }
                 o.Append("\n    buttons:");
-                foreach (Button button in panel.GetComponentsInChildren<Button>().Where(b => b.enabled))
+                foreach (Selectable button in Selectables(panel).Where(b => b.enabled))
                 {
-                    o.Append(" " + button.name + (button.interactable ? "" : "(off)"));
-                }
-                foreach (Toggle toggle in panel.GetComponentsInChildren<Toggle>().Where(t => t.enabled))
-                {
-                    o.Append(" " + toggle.name + (toggle.isOn ? "(on)" : "") + (toggle.interactable ? "" : "(off)"));
+                    o.Append(" " + button.name + (button is Toggle toggle && toggle.isOn ? "(on)" : "") + (button.interactable ? "" : "(off)"));
                 }
                 o.AppendLine();
             }

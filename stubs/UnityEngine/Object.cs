@@ -457,7 +457,7 @@ namespace UnityEngine
         public Transform parent { get => m_Parent; set => SetParent(value, true); }
         public int childCount => m_Children.Count;
         public Transform GetChild(int index) => m_Children[index];
-        bool IsChildOf(Transform parent)
+        public bool IsChildOf(Transform parent)
         {
             for (var t = this; t is not null; t = t.m_Parent)
             {
