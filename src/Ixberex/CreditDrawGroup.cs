@@ -132,7 +132,8 @@ namespace Ixberex
                     TMonoSingleton<UIMgr>.S.OpenPanel(CreditUI.CreditJackpotPopPanel, m_RwdId);
                     break;
                 case PropertyType.GameToken:
-
+                    m_CoverImg.gameObject.SetActive(false);
+                    CallBack();
                     break;
             }
         }

@@ -428,7 +428,7 @@ namespace Ixberex
 				TSingleton<FloatMessage>.S.ShowMsg($"成功受邀,奖励{data.data.award}金币");
 				TSingleton<EventSystem>.S.Send(CreditEventID.OnCreditInviteAward);
 			}
-			else
+			else if (data.code != -21)
 			{
 				UIMgr.S.OpenTopPanel<CreditUI>(CreditUI.CreditCommonPopPanel, null, string.Format("{0}", Uri.UnescapeDataString(data.msg)));
 			}

@@ -161,7 +161,10 @@ namespace Ixberex
                     m_WithdrawItems[i].gameObject.SetActive(false);
                 }
             }
-            m_TxtNeed.text = string.Format("所需金币 {0}", m_CurItem.needPt);
+            if (m_CurItem != null)
+            {
+                m_TxtNeed.text = string.Format("所需金币 {0}", m_CurItem.needPt);
+            }
         }
 
         void OnCreditInviteInfoFetched(int key, params object[] args)
@@ -189,11 +192,11 @@ namespace Ixberex
 
         void GetCurToggle()
         {
-            m_CurItem = m_ToggleGroup.GetActive().GetComponent<CreditWithdrawItemBase>();
+            m_CurItem = m_ToggleGroup.GetActive()?.GetComponent<CreditWithdrawItemBase>();
 
-            m_TxtNeed.text = string.Format("所需金币 {0}", m_CurItem.needPt);
             if (m_CurItem != null)
             {
+                m_TxtNeed.text = string.Format("所需金币 {0}", m_CurItem.needPt);
                 Utils.Log("CreditWithdrawPanel GetCurToggle:" + m_CurItem.cash);
 
             }
