@@ -69,9 +69,15 @@ namespace Tests
             Assert.False(Game.IsOpen(pause));
             Assert.Equal(score, Game.Text("ScoreText"));
 
-            Game.Click("PauseBtn");
+            if (classic)
+            {
+                Host.Tap(Tile(true).posX, Tile(true).posY); // restarted while the tiles drop
+                Game.Run(0.4f);
+            }
+            Host.Click("PauseBtn");
             Game.Click("RestartBtn");
             Game.Run(1f);
+            Assert.All(Tiles(), t => Assert.Equal(new Vector3(t.posX, t.posY, 0), t.transform.position));
             Assert.False(Game.IsOpen(pause));
             Assert.Equal("0", Game.Text("ScoreText"));
             Assert.Equal(classic ? 100 : 0, classic ? Tiles().Length : Game.FilledCells());
@@ -159,7 +165,8 @@ namespace Tests
             Tap(At(0, 0));
             Assert.Equal(100, Tiles().Length);
             Assert.Equal("0", Game.Text("ScoreText"));
-            Tap(At(1, 0));
+            Host.Tap(1, 0);
+            Tap(At(3, 0)); // a second group tapped while the first clears is not taken
             Assert.Equal(97, Tiles().Length);
             Assert.Equal("45", Game.Text("ScoreText"));
             Assert.Equal(45, Data.score);
@@ -171,6 +178,12 @@ namespace Tests
             Assert.Empty(Pulsing());
             Assert.True(Game.Until(() => Pulsing().Length > 0));
             var hint = Pulsing();
+            Assert.True(hint.Length >= 2 && hint.All(t => t.itemType == hint[0].itemType));
+
+            Tap(Tile(true));
+            Game.Click("RefreshItemBtn"); // the hint then shows a group of the new colours
+            Assert.True(Game.Until(() => Pulsing().Length > 0));
+            hint = Pulsing();
             Assert.True(hint.Length >= 2 && hint.All(t => t.itemType == hint[0].itemType));
             Game.NoErrors();
         }

@@ -48,6 +48,7 @@ namespace SydaTia.Game
         {
             m_IsDead = false;
             m_IsMoving = false;
+            m_MoveTargetPrepared = false;
             isChecked = false;
             isMatched = false;
 
@@ -61,8 +62,10 @@ namespace SydaTia.Game
                 TMonoSingleton<AudioMgr>.S.PlaySoundShoot("clear_normal");
             }
 
-            // Marked dead before recycling so later move calls on this object do nothing.
+            // Marked dead before recycling so later move calls on this object do nothing, and its
+            // move tween is stopped so it cannot drive the object once reused.
             m_IsDead = true;
+            transform.DOKill();
             TMonoSingleton<GameObjectPoolMgr>.S.Recycle(gameObject);
         }
 
@@ -116,9 +119,8 @@ namespace SydaTia.Game
 
         private void CalculateMoveDuration()
         {
-            // Local position is measured against the target, while DOMove tweens the world
-            // position.
-            float distance = Vector2.Distance(new Vector2(transform.localPosition.x, transform.localPosition.y), m_MoveTarget);
+            // The target is a world position, as DOMove tweens the world position.
+            float distance = Vector2.Distance(new Vector2(transform.position.x, transform.position.y), m_MoveTarget);
             // Time equals distance over speed, e.g. 2 units at 4 per second gives 0.5 s; a zero
             // speed yields infinity, or NaN when the distance is also zero.
             m_MoveDuration = distance / m_MoveSpeed;

@@ -126,7 +126,8 @@ namespace SydaTia.Game
 
         /// <summary>
         /// Recolours every remaining item in place with a random type in 1..5; positions stay the
-        /// same, and it does nothing while the grid is not IDLE.
+        /// same, and it does nothing while the grid is not IDLE. The hint and the level end are
+        /// then checked again for the new colours.
         /// </summary>
         public void Refresh()
         {
@@ -148,6 +149,7 @@ namespace SydaTia.Game
                     }
                 }
             }
+            CheckAvailable();
         }
         
         /// <summary>
@@ -564,6 +566,7 @@ namespace SydaTia.Game
                 
                 if (matchList.Count >= minMatchCount)
                 {
+                    SetState(State.CLEARING);
                     // Walks each column upward. moveDistance counts how many matched cells lie
                     // below, and each survivor moves down by that many, e.g. two cleared below
                     // means y 5 goes to 3.

@@ -32,13 +32,13 @@ namespace SydaTia.Game
         public void StartLoad()
         {
             grideItemLoader = new AssetAddressableLoader();
-            // Count is raised before each request so that a load completing immediately cannot see
-            // loaded equal to requested early.
+            // Both requests are counted before either is made, so that a load completing
+            // immediately cannot see loaded equal to requested early.
+            m_LoadCount++;
             m_LoadCount++;
             grideItemLoader.LoadAssetAsync("CubeGridItem", OnLoadDone);
 
             cubeItemLoader = new AssetAddressableLoader();
-            m_LoadCount++;
             cubeItemLoader.LoadAssetAsync("SelectedGridItem", OnLoadDone);
         }
 
@@ -52,7 +52,7 @@ namespace SydaTia.Game
         {
             m_LoadedCount++;
             // The callback fires once the loaded count reaches the requested count; the counts are
-            // never reset, so a second StartLoad fires it after only one new load.
+            // never reset, and a second StartLoad adds its two requests before its loads.
             if (m_LoadedCount >= m_LoadCount)
             {
                 Log.i("asset load finish !!!");

@@ -121,6 +121,7 @@ namespace SydaTia.Game
             EventSystem.S.Send(EventID.OnShowToolTips, false);
             m_Score = 0;
             m_ToAddScore = 0;
+            m_LastSendValue = 0;
             EventSystem.S.Send(EventID.OnAddCubeModeScore);
             m_Grid.ClearAll();
             CreatCubeItem();
@@ -393,9 +394,8 @@ namespace SydaTia.Game
                 }
             }
 
-            // The tip is hidden only when all three pieces fit, so with one or two pieces left it
-            // may stay shown.
-            if (CanPutCount == 3)
+            // The tip is hidden once every piece left fits.
+            if (CanPutCount + hideCount == 3)
             {
                 EventSystem.S.Send(EventID.OnShowToolTips, false);
             }

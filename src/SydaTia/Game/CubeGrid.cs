@@ -409,10 +409,8 @@ namespace SydaTia.Game
                 }
             }
 
-            // This is reached only after every anchor is rejected. It returns the result of the
-            // last anchor tried, so it can still be true when that anchor was skipped with ret
-            // set.
-            return ret;
+            // This is reached only after every anchor is rejected.
+            return false;
         }
     }
 }

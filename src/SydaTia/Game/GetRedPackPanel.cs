@@ -82,9 +82,8 @@ namespace SydaTia.Game
         {
             yield return new WaitForSeconds(0.1f);
             TSingleton<BonusMgr>.S.SetLastGetBonusTime();
-            // The server amount is in hundredths, so 8.80 is sent as 880. The cast drops any
-            // fraction.
-            int bonus = (int) (m_Bonus * 100);
+            // The server amount is in hundredths, so 8.80 is sent as 880, rounded to the nearest one.
+            int bonus = Mathf.RoundToInt(m_Bonus * 100);
             string missionId = string.Format("day{0}_single",TSingleton<BonusMgr>.S.GetDay());
             NORNERO.Channel.Utils.Log("OnAdSuccess missionId：" + missionId+"  bonus:"+bonus);
             // Only an amount of exactly 8.80 swaps the daily mission id for "first_bonus".

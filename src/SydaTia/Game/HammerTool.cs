@@ -78,6 +78,9 @@ namespace SydaTia.Game
             if (TMonoSingleton<CubeGameProgressMgr>.S.CheckGridFilledByPosition(worldPos, out row, out col))
             {
                 m_Anim.Play();
+                // One hammer is taken on release, so a press before the smash lands sees the
+                // lowered count.
+                TSingleton<GameDataMgr>.S.GetCubeModeData().OnHammerCountRefresh(-1);
                 StartCoroutine(UseHammer(row, col));
             }
             else
@@ -94,8 +97,6 @@ namespace SydaTia.Game
             // 0.4 s gives the smash animation time to play before the cells are cleared.
             yield return new WaitForSeconds(0.4f);
             TMonoSingleton<CubeGameProgressMgr>.S.OnUsingHammer(row, col);
-            // One hammer is taken only after the smash, not on release.
-            TSingleton<GameDataMgr>.S.GetCubeModeData().OnHammerCountRefresh(-1);
             m_HammerRect.localPosition = Vector3.zero;
             m_HammerImg.enabled = false;
             m_Anim.Stop();
