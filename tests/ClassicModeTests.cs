@@ -71,7 +71,8 @@ namespace Tests
 
             if (classic)
             {
-                Host.Tap(Tile(true).posX, Tile(true).posY); // restarted while the tiles drop
+                ClassicGridItem paired = Tile(true);
+                Host.Tap(paired.posX, paired.posY); // restarted while the tiles drop
                 Game.Run(0.4f);
             }
             Host.Click("PauseBtn");

@@ -10,9 +10,10 @@ namespace HedgehogTeam.EasyTouch
         public Vector2 startPosition;
         public bool isOverGui;
 
+        // The UI raycast RaiseTouch made for this touch.
         public bool IsOverUIElement()
         {
-            return EventSystemRaycast.UI(startPosition) != null;
+            return isOverGui;
         }
     }
 
