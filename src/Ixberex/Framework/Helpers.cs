@@ -116,11 +116,6 @@ namespace Ixberex
             mono.StartCoroutine(DelayCall(action, delay));
         }
 
-        public static void CallWithDelay1(this MonoBehaviour mono, Action action, float delay)
-        {
-            mono.StartCoroutine(DelayCall(action, delay));
-        }
-
         private static IEnumerator DelayCall(Action action, float delay)
         {
             yield return new WaitForSeconds(delay);

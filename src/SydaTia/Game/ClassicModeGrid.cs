@@ -601,7 +601,7 @@ namespace SydaTia.Game
                                         TSingleton<EffectMgr>.S.ShowEffect(effectName, pos, 2);
                                     };
                                     
-                                    UnityExtensions.CallWithDelay1(TMonoSingleton<ClassicModeMgr>.S.Mono(), action, c * 0.03f);
+                                    UnityExtensions.CallWithDelay(TMonoSingleton<ClassicModeMgr>.S.Mono(), action, c * 0.03f);
                                     
                                     m_ClearGridItemCount++;
                                 }
@@ -655,7 +655,7 @@ namespace SydaTia.Game
                     };
                     // The drop starts after the staggered clears, 0.05 s per block, which is
                     // longer than the 0.03 s kill spacing.
-                    UnityExtensions.CallWithDelay1(TMonoSingleton<ClassicModeMgr>.S.Mono(), action1, this.m_ClearGridItemCount * 0.05f);
+                    UnityExtensions.CallWithDelay(TMonoSingleton<ClassicModeMgr>.S.Mono(), action1, this.m_ClearGridItemCount * 0.05f);
                 }
                 else
                 {
@@ -794,7 +794,7 @@ namespace SydaTia.Game
                 
                         // Each item is destroyed 1 s after its clear effect, plus 0.03 s per item,
                         // so they go one after another.
-                        UnityExtensions.CallWithDelay1(TMonoSingleton<ClassicModeMgr>.S.Mono(), action, 1f + count * 0.03f);
+                        UnityExtensions.CallWithDelay(TMonoSingleton<ClassicModeMgr>.S.Mono(), action, 1f + count * 0.03f);
                 
                         count++;
                     }
@@ -816,7 +816,7 @@ namespace SydaTia.Game
             };
             
             // The result panel is timed from the item count, e.g. 40 items wait 0.5 + 4 = 4.5 s.
-            UnityExtensions.CallWithDelay1(TMonoSingleton<ClassicModeMgr>.S.Mono(), action1, 0.5f + count * 0.1f);
+            UnityExtensions.CallWithDelay(TMonoSingleton<ClassicModeMgr>.S.Mono(), action1, 0.5f + count * 0.1f);
         }
 
         private string GetClearEffectNameByType(GridItemType type)

@@ -516,7 +516,7 @@ namespace SydaTia.Game
                  m_ReadySelectedCubeCount--;
                  if (m_ReadySelectedCubeCount <= 0)
                  {
-                     GridBoard.S.CallWithDelay1(()=>{CreatCubeItem(); RefreshGameState();}, 0.1f);
+                     GridBoard.S.CallWithDelay(()=>{CreatCubeItem(); RefreshGameState();}, 0.1f);
                  }
              }
              
