@@ -55,12 +55,12 @@ namespace SydaTia.Game
             var singleMinRewardValue = GetSingleMinRewardValue();
             var singleMaxRewardValue = GetSingleMaxRewardValue();
             NORNERO.Channel.Utils.Log("红包2 singleMinRewardValue:" + singleMinRewardValue + "___ dailyBonusValue:" + dailyBonusValue);
-            float ransomMoney = UnityEngine.Random.Range(singleMinRewardValue, singleMaxRewardValue);
+            float randomMoney = UnityEngine.Random.Range(singleMinRewardValue, singleMaxRewardValue);
             // Limits a roll to a tenth of the remaining daily allowance, but never below the
             // single minimum. Example: cap 30 and 25 earned gives max(0.5, min).
             float moreThanDaily = Mathf.Max((dailyMaxRewardValue - dailyBonusValue) / 10, singleMinRewardValue);
             // Rounds to two decimals through a string, so 0.456 becomes 0.46.
-            float moneyNum = float.Parse(Mathf.Min(ransomMoney, moreThanDaily).ToString("#0.00"));
+            float moneyNum = float.Parse(Mathf.Min(randomMoney, moreThanDaily).ToString("#0.00"));
             if (moneyNum <= singleMinRewardValue)
                 moneyNum = singleMinRewardValue;
             NORNERO.Channel.Utils.Log("红包3 num:" + moneyNum + "");
@@ -143,9 +143,9 @@ namespace SydaTia.Game
             SetLastGetBonusTime();
             var singleMinRewardValue = GetSingleMinRewardValue();
             var singleMaxRewardValue = GetSingleMaxRewardValue();
-            float ransomMoney = UnityEngine.Random.Range(singleMinRewardValue, singleMaxRewardValue);
+            float randomMoney = UnityEngine.Random.Range(singleMinRewardValue, singleMaxRewardValue);
             float moreThanDaily = Mathf.Max((dailyMaxRewardValue - dailyBonusValue) / 10, singleMinRewardValue);
-            float moneyNum = float.Parse(Mathf.Min(ransomMoney, moreThanDaily).ToString("#0.00"));
+            float moneyNum = float.Parse(Mathf.Min(randomMoney, moreThanDaily).ToString("#0.00"));
             if (moneyNum <= singleMinRewardValue)
                 moneyNum = singleMinRewardValue;
             float maxValue = 10.0f;

@@ -587,7 +587,7 @@ namespace SydaTia.Game
                                     // The captured index staggers each kill by 0.03 s. m_Score is
                                     // read when the action runs, so the scores follow the order
                                     // the actions fire.
-                                    var c = this.m_ClearGridItemCount;
+                                    var clearIndex = this.m_ClearGridItemCount;
 
                                     Action action = () =>
                                     {
@@ -601,7 +601,7 @@ namespace SydaTia.Game
                                         TSingleton<EffectMgr>.S.ShowEffect(effectName, pos, 2);
                                     };
                                     
-                                    UnityExtensions.CallWithDelay(TMonoSingleton<ClassicModeMgr>.S.Mono(), action, c * 0.03f);
+                                    UnityExtensions.CallWithDelay(TMonoSingleton<ClassicModeMgr>.S.Mono(), action, clearIndex * 0.03f);
                                     
                                     m_ClearGridItemCount++;
                                 }
@@ -649,13 +649,13 @@ namespace SydaTia.Game
                         }
                     }
 
-                    Action action1 = () =>
+                    Action startDropping = () =>
                     {
                         this.SetState(State.DROPPING);
                     };
                     // The drop starts after the staggered clears, 0.05 s per block, which is
                     // longer than the 0.03 s kill spacing.
-                    UnityExtensions.CallWithDelay(TMonoSingleton<ClassicModeMgr>.S.Mono(), action1, this.m_ClearGridItemCount * 0.05f);
+                    UnityExtensions.CallWithDelay(TMonoSingleton<ClassicModeMgr>.S.Mono(), startDropping, this.m_ClearGridItemCount * 0.05f);
                 }
                 else
                 {
@@ -803,7 +803,7 @@ namespace SydaTia.Game
             
             TMonoSingleton<ClassicModeMgr>.S.OnLevelFinished();
             
-            Action action1 = () =>
+            Action openResultPanel = () =>
             {
                 if (isSuccess)
                 {
@@ -816,7 +816,7 @@ namespace SydaTia.Game
             };
             
             // The result panel is timed from the item count, e.g. 40 items wait 0.5 + 4 = 4.5 s.
-            UnityExtensions.CallWithDelay(TMonoSingleton<ClassicModeMgr>.S.Mono(), action1, 0.5f + count * 0.1f);
+            UnityExtensions.CallWithDelay(TMonoSingleton<ClassicModeMgr>.S.Mono(), openResultPanel, 0.5f + count * 0.1f);
         }
 
         private string GetClearEffectNameByType(GridItemType type)

@@ -144,10 +144,10 @@ namespace SydaTia.Game
                     }
                 case EventID.OnShowToolTips:
                     {
-                        bool isSow = (bool)param[0];
+                        bool isShow = (bool)param[0];
                         // Alpha only hides the tooltips visually; the group's interaction settings
                         // are left unchanged.
-                        if (isSow)
+                        if (isShow)
                         {
                             m_ToolTipsGroup.alpha = 1f;
                         }

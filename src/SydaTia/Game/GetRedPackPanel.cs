@@ -23,7 +23,7 @@ namespace SydaTia.Game
         private Button m_CloseBtn;
         private float m_Bonus;
         
-        private bool _clickShowAD;
+        private bool m_ClickShowAD;
 
         protected override void OnUIInit()
         {
@@ -43,10 +43,10 @@ namespace SydaTia.Game
                     return;
                 }
 
-                _clickShowAD = true;
+                m_ClickShowAD = true;
                 // Both ad callbacks start coroutines, so the success or failure handling runs on
                 // this panel after a yield instead of directly inside the ad callback.
-                TSingleton<AdHelper>.S.ShowRewardAD(() => StartCoroutine(DelayRun()), "GetBonusPanel", () => StartCoroutine(DelayRun1()), "Reward0");
+                TSingleton<AdHelper>.S.ShowRewardAD(() => StartCoroutine(DelayRun()), "GetBonusPanel", () => StartCoroutine(DelayRunFailed()), "Reward0");
                 TMonoSingleton<AudioMgr>.S.PlaySound("default_Btn");
                 TMonoSingleton<DataAnalysisMgr>.S.CustomEvent("OpenRedPack","OpenRedPack");
             });
@@ -54,7 +54,7 @@ namespace SydaTia.Game
 
         private void OnAdSuccess()
         {
-            StartCoroutine(MissionSubmit1());
+            StartCoroutine(SubmitBonusMission());
         }
 
         private void OnAdFailed()
@@ -78,7 +78,7 @@ namespace SydaTia.Game
             NORNERO.Channel.Utils.Log("GetRedPackPanel OnPanelHideComplete");
         }
 
-        public IEnumerator MissionSubmit1()
+        public IEnumerator SubmitBonusMission()
         {
             yield return new WaitForSeconds(0.1f);
             TSingleton<BonusMgr>.S.SetLastGetBonusTime();
@@ -103,7 +103,7 @@ namespace SydaTia.Game
             OnAdSuccess();
         }
 
-        public IEnumerator DelayRun1()
+        public IEnumerator DelayRunFailed()
         {
             yield return new WaitForSeconds(0f);
             OnAdFailed();
@@ -124,13 +124,13 @@ namespace SydaTia.Game
             else
             {
                 //有概率播放激励视频
-                if (!_clickShowAD && Random.Range(0f, 1f) < 0.2f)
+                if (!m_ClickShowAD && Random.Range(0f, 1f) < 0.2f)
                 {
                     AdsManager.ShowRewardAd();
                 }
             }
             
-            _clickShowAD = false;
+            m_ClickShowAD = false;
         }
     }
 }
