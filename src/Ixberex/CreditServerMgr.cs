@@ -213,13 +213,13 @@ namespace Ixberex
 		
 		public void MissionSubmit(string missionId, int bonus = 0, int cost = 0, int multiple = 1)
 		{
-			NORNERO.Channel.Utils.Log("MissionSubmit userId:" + DataClassHandler<CreditLocalData>.data.userId);
+			Utils.Log("MissionSubmit userId:" + DataClassHandler<CreditLocalData>.data.userId);
 			if (string.IsNullOrEmpty(DataClassHandler<CreditLocalData>.data.userId)) 
 				return;
 			
 			if (missionId != null)
 			{
-				NORNERO.Channel.Utils.Log("获得金额:"+bonus);
+				Utils.Log("获得金额:"+bonus);
 				DataClassHandler<CreditLocalData>.data.SetPtCount((BigInteger)bonus);
 				
 				var data = new CreditHttpPortData.Mission_Submit.SubData();
@@ -349,8 +349,8 @@ namespace Ixberex
 			if (string.IsNullOrEmpty(DataClassHandler<CreditLocalData>.data.userId) || string.IsNullOrEmpty(missionId))
 				return;
 			
-			NORNERO.Channel.Utils.Log("CreditServerMgr WithdrawRequest1");
-			NORNERO.Channel.Utils.Log("DataClassHandler<CreditLocalData>.data.SetPtCount(-AdsManager.RedPackNum);TSingleton<EventSystem>.S.Send<CreditEventID>(CreditEventID.OnCreditWithdrawProgressed);");
+			Utils.Log("CreditServerMgr WithdrawRequest1");
+			Utils.Log("DataClassHandler<CreditLocalData>.data.SetPtCount(-AdsManager.RedPackNum);TSingleton<EventSystem>.S.Send<CreditEventID>(CreditEventID.OnCreditWithdrawProgressed);");
 
 			TSingleton<WeShareMgr>.S.RedPack(AdsManager.RedPackNum/100);
 		}
@@ -373,7 +373,7 @@ namespace Ixberex
 			{
 				if (IsResponeseCodeOk(data.code, data.msg) && data.data != null)
 				{
-					DataClassHandler<CreditLocalData>.data.SetPtCount((BigInteger)(int)data.data.current_coin);
+					DataClassHandler<CreditLocalData>.data.SetPtCount((BigInteger)data.data.current_coin);
 					TSingleton<EventSystem>.S.Send(CreditEventID.OnCreditWithdrawProgressed);
 				}
 			}, contact, comment);
@@ -385,7 +385,7 @@ namespace Ixberex
 		{
 			if (IsResponeseCodeOk(data.code, data.msg) && data.data != null)
 			{
-				DataClassHandler<CreditLocalData>.data.SetPtCount((BigInteger)(int)data.data.current_coin);
+				DataClassHandler<CreditLocalData>.data.SetPtCount((BigInteger)data.data.current_coin);
 				TSingleton<EventSystem>.S.Send(CreditEventID.OnCreditWithdrawProgressed);
 			}
 		}

@@ -52,7 +52,7 @@ namespace Ixberex
             GetCurToggle();
             UpdateToken(0);
             UpdateItems(0);
-            global::AdsManager.OnBannerAd(false);
+            AdsManager.OnBannerAd(false);
         }
 
         public void UpdateWithDrawWayUI()
@@ -84,7 +84,7 @@ namespace Ixberex
         {
             base.OnClose();
             TSingleton<EventSystem>.S.Send(CreditEventID.OnCreditSettingBack);
-            global::AdsManager.OnBannerAd(true);
+            AdsManager.OnBannerAd(true);
         }
 
         void UpdateToken(int key, params object[] args)
@@ -208,39 +208,39 @@ namespace Ixberex
         void OnClickBack()
         {
             CloseSelfPanel();
-            global::AdsManager.RedPackItemID = -1;
+            AdsManager.RedPackItemID = -1;
         }
 
         void OnClickWithdraw()
         {
             if (string.IsNullOrEmpty(DataClassHandler<CreditLocalData>.data.wechatId))
             {
-                global::AdsManager.ShowTips("请先绑定微信");
+                AdsManager.ShowTips("请先绑定微信");
                 return;
             }
             Utils.Log("CreditWithdrawPanel OnClickWithdraw");
             if (m_CurItem != null)
             {
-                if (PlayerPrefs.GetInt("RedPackItem" + m_CurItem.index, -1) > -1 || global::AdsManager.isReceive)
+                if (PlayerPrefs.GetInt("RedPackItem" + m_CurItem.index, -1) > -1 || AdsManager.isReceive)
                 {
-                    global::AdsManager.ShowTips("你已经领取过了");
+                    AdsManager.ShowTips("你已经领取过了");
                     UpdateItems(1);
                     return;
                 }
                 if (DataClassHandler<CreditLocalData>.data.GetPts() < m_CurItem.needPt / 100)
                 {
-                    global::AdsManager.channelClient.Call("ShowTips", "额度不足，无法提现");
+                    AdsManager.channelClient.Call("ShowTips", "额度不足，无法提现");
                     return;
                 }
                 m_CanWithdraw = true;//强制可以提现
                 if (m_CanWithdraw)
                 {
-                    global::AdsManager.RedPackItemID = m_CurItem.index;
-                    global::AdsManager.RedPackNum = m_CurItem.cash;
-                    NORNERO.Channel.Utils.Log("赋值:" + global::AdsManager.RedPackNum);
-                    if (global::AdsManager.RedPackNum > 80)
+                    AdsManager.RedPackItemID = m_CurItem.index;
+                    AdsManager.RedPackNum = m_CurItem.cash;
+                    Utils.Log("赋值:" + AdsManager.RedPackNum);
+                    if (AdsManager.RedPackNum > 80)
                     {
-                        global::AdsManager.ShowTips("提现超额");
+                        AdsManager.ShowTips("提现超额");
                     }
                     TMonoSingleton<UIMgr>.S.OpenTopPanel(CreditUI.CreditWithdrawCommitPanel, null, m_CurItem.cash);
                 }

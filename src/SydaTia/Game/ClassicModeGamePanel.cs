@@ -226,7 +226,7 @@ namespace SydaTia.Game
                     int targetScore = TDClassicModeLevelTable.GetData(GameDataMgr.S.GetClassicModeData().level).score;
                     // Progress is score over target, e.g. 750 of 1000 fills 0.75; fillAmount
                     // clamps to 1 past the target, and a target of zero would divide by zero.
-                    m_ScoreProgressBar.fillAmount = (float)GameDataMgr.S.GetClassicModeData().score / (float)targetScore;
+                    m_ScoreProgressBar.fillAmount = (float)GameDataMgr.S.GetClassicModeData().score / targetScore;
                     if (GameDataMgr.S.GetClassicModeData().score >= targetScore)
                     {
                         if (!m_LevelCompleteText.gameObject.activeSelf)

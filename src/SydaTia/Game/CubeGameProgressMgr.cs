@@ -379,7 +379,7 @@ namespace SydaTia.Game
                     {
                         if (!m_ShowedToolsPanel)
                         {
-                            Ixberex.EventSystem.S.Send(EventID.OnShowToolTips, true);
+                            EventSystem.S.Send(EventID.OnShowToolTips, true);
                         }
                     }
                     else
@@ -577,9 +577,9 @@ namespace SydaTia.Game
         /// </summary>
         private bool CheckCubeItemCanPutByPosition(CubeItem item)
         {
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < m_Grid.GetRow(); i++)
             {
-                for (int j = 0; j < 8; j++)
+                for (int j = 0; j < m_Grid.GetCol(); j++)
                 {
                     ((CubeGridItem)m_Grid.GridItemArray[i, j]).ShowFadeImg(false, GridItemType.None);
                     ((CubeGridItem)m_Grid.GridItemArray[i, j]).ShowCanClearImg(false, GridItemType.None);

@@ -142,9 +142,7 @@ namespace SydaTia.Game
 
             // The root is shifted by half the block extents to centre the piece. Example: blocks
             // at x 0..2 and y -1..0 give (-1, 0.5, 0).
-            Vector3 localPsition = new Vector3(-(right - left) * 0.5f, (top - bottom) * 0.5f, 0);
-
-            m_View.GridItemRoot.localPosition = localPsition;
+            m_View.GridItemRoot.localPosition = new Vector3(-(right - left) * 0.5f, (top - bottom) * 0.5f, 0);
         }
 
         /// <summary>

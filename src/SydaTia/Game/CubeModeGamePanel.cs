@@ -215,10 +215,9 @@ namespace SydaTia.Game
 
         private void RefreshMoneyText()
         {
-            var tmp = DataClassHandler<CreditLocalData>.data.strPt;
             // strPt is parsed as hundredths, so "1250" shows as 12.5元; text that does not parse
             // throws.
-            m_MoneyText.text = (((float)float.Parse(tmp)) / 100).ToString() + "元";
+            m_MoneyText.text = (float.Parse(DataClassHandler<CreditLocalData>.data.strPt) / 100).ToString() + "元";
         }
     }
 }
